@@ -1,0 +1,11 @@
+namespace WingmanX.Models.CLink
+{
+    public enum DeviceMode
+    {
+            Basic,
+            Advanced,
+            Custom,
+            FileTransfer,
+            Music
+    }
+}

@@ -1,0 +1,8 @@
+namespace WingmanX.Models.CLink.Packets
+{
+    public enum CLSettingsListGetAction
+    {
+        SelectedItem,
+        ItemAtIndex
+    }
+}

@@ -1,0 +1,12 @@
+namespace WingmanX.Models.CLink.Packets
+{
+    public enum CLTakeInfoChanged
+    {
+        InfoUnknown,
+        FileName,
+        SceneName,
+        TrackName,
+        Notes,
+        CircleTake
+    }
+}

@@ -1,0 +1,8 @@
+namespace WingmanX.Models
+{
+    public interface INativeApp
+    {
+        void EnableAppNavigation(bool enable);
+        void ShowTransportPage();
+    }
+}

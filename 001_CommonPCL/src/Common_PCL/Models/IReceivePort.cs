@@ -1,0 +1,11 @@
+using System;
+using WingmanX.Models.CLink;
+
+namespace WingmanX.Models
+{
+    public interface IReceivePort : IDisposable
+    {
+        event EventHandler<CLinkDataReceivedEventArgs> DataReceived;
+    }
+	
+}

@@ -1,0 +1,9 @@
+namespace WingmanX.Models.Meters
+{
+    public enum AutoMixerMode
+    {
+        Off,
+        MixAssist,
+        DuganAutoMix
+    }
+}

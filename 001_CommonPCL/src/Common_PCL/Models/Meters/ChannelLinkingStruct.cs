@@ -1,0 +1,9 @@
+namespace WingmanX.Models.Meters
+{
+    public struct ChannelLinkingStruct
+    {
+        public ushort outputs;
+        public ushort inputs;        // returned as two separate bytes
+        public ushort inputsMS;
+    }
+}

@@ -1,0 +1,8 @@
+namespace WingmanX.Models.SoundReports
+{
+    public enum SelectedMedia
+    {
+        CF,
+        SD
+    }
+}

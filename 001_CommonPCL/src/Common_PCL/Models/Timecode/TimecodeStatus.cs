@@ -1,0 +1,9 @@
+namespace WingmanX.Models.Timecode
+{
+    public enum TimecodeStatus
+    {
+        NoTimecode,
+        TimecodeStopped,
+        TimecodeRunning
+    }
+}

@@ -1,0 +1,13 @@
+namespace WingmanX.Models.Transport
+{
+    public enum TransportStatus
+    {
+        Stop,
+        Play,
+        Record,
+        Pause,
+        RecPlay,
+        RecPending,
+        Error,
+    }
+}

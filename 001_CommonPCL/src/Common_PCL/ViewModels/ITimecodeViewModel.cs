@@ -1,0 +1,15 @@
+using System;
+using WingmanX.Models.Timecode;
+
+namespace WingmanX.ViewModels
+{
+    public interface ITimecodeViewModel
+    {
+        event EventHandler TimecodeChanged;
+
+        TimecodeInfo GeneratorTimecode {get; }
+        TimecodeInfo RecievedTimecode { get; }
+        TimecodeInfo FileTime { get; }
+
+    }
+}

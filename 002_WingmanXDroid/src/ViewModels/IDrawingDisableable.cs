@@ -1,0 +1,7 @@
+namespace WingmanX.Droid.Meters
+{
+	public interface IDrawingDisableable
+	{
+		bool DisablePage { get; set; }
+	}
+}
