@@ -9,6 +9,7 @@ namespace WingmanX.Models.Meters
         public static int MAX_NUM_METERS_PER_GROUP = 12;
         public static int MAX_NUM_METERS_DISPLAYED_VERT = 12;
         public static int MAX_NUM_METERS_DISPLAYED_HORIZ = 2;
+        public const int BALLISTICS_MULTIPLER_MS_GLOBAL = 500; // peak hold time of one PeakHold step
 
         public static String[] INPUT_METER_SHORT_LABELS =
             new String[]{

@@ -265,7 +265,7 @@ namespace WingmanX.ViewModels
 		public void ResetMeterDisplaysOnConnection(object sender, ConnectionStatusChangedEventArgs e)
 		{
 			if (e.ConnectionStatus == ConnectionStatus.Connected ||
-				e.ConnectionStatus == ConnectionStatus.NotConnected )
+				e.ConnectionStatus == ConnectionStatus.NoDevice )
 			{
 				ResetDisplaidMeters();
 			}
@@ -286,14 +286,14 @@ namespace WingmanX.ViewModels
 			else
 			{
                 //We should actually be tracking all productIDS here, but Ambisonics to CL-12 are limited to the NM products.
-                ushort ambisonicMask = (ushort)(0x1FE0 & _settings.RecordFeaturesEnabled);
+                ushort ambisonicMask = (ushort)(0x1FE0 & (int)_settings.RecordFeaturesEnabled);
 				if(_ambisonicMode != ambisonicMask)
 				{
 					_ambisonicMode = ambisonicMask;
 					changed = true;
 				}
 
-                var showBinaural = (0x2000 & _settings.RecordFeaturesEnabled) != 0;
+                var showBinaural = (0x2000 & (int)_settings.RecordFeaturesEnabled) != 0;
                 if(showBinaural != this.ShowBinauralChannels)
                 {
                     ShowBinauralChannels = showBinaural;

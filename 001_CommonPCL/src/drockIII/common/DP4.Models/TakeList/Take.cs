@@ -94,7 +94,7 @@
 
                       if (null != packetSender && IsHandleValid)
                       {   
-                          packetSender.SetTakeParameter(TakeHandle, CLTakeParameter.TakeName, _filename);
+                          packetSender.SetTakeParameter(TakeHandle, CLTakeParameter.FileName, _filename);
                       }
                   }
               }
@@ -121,7 +121,7 @@
 
                       if (null != packetSender && IsHandleValid)
                       {
-                          packetSender.SetTakeParameter(TakeHandle, CLTakeParameter.Scene, _scene);
+                          packetSender.SetTakeParameter(TakeHandle, CLTakeParameter.SceneName, _scene);
                       }
                   }
               }
@@ -228,7 +228,7 @@
 
                       if (null != packetSender && IsHandleValid)
                       {
-                          packetSender.SetTakeParameter(TakeHandle, CLTakeParameter.Circled, (byte)(_circled ? 1 : 0));
+                          packetSender.SetTakeParameter(TakeHandle, CLTakeParameter.CircleTake, (byte)(_circled ? 1 : 0));
                       }
                   }
               }
