@@ -103,6 +103,7 @@ namespace WingmanX.Models.CLink
             if (passwordUIShown) remotePassword.DismissRemotePasswordUI();
             passwordUIShown = false;
             TransportStatus = TransportStatus.Stop;
+            TakeList.NextTake().TakeHandle = TakeList.CurrentTake().TakeHandle = 0;
             TakeList.Reset();
             deviceParameterInfo.Reset();
             Raise(() => DeviceDisconnected?.Invoke(this, EventArgs.Empty));
@@ -119,6 +120,7 @@ namespace WingmanX.Models.CLink
             get { return transmitPort; }
             set
             {
+                if (transmitPort != value) transmitPort?.Dispose();
                 transmitPort = value;
                 OnPortsChanged();
             }
@@ -129,7 +131,11 @@ namespace WingmanX.Models.CLink
             get { return receivePort; }
             set
             {
-                if (receivePort != null) receivePort.DataReceived -= OnDataReceived;
+                if (receivePort != null && receivePort != value)
+                {
+                    receivePort.DataReceived -= OnDataReceived;
+                    receivePort.Dispose();
+                }
                 receivePort = value;
                 if (receivePort != null) receivePort.DataReceived += OnDataReceived;
                 OnPortsChanged();

@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
+using BluetoothLE.Simulation;
+using WingmanX.Models;
+using WingmanX.ViewModels;
+using Xunit;
+
+namespace WingmanX.Tests
+{
+    public class ConnectionTests
+    {
+        // the screens' part, as plain as the shared layer needs it
+        class Screens : INativeApp, IDeviceListViewModel, IRemotePasswordViewModel
+        {
+            public byte[] RememberedHash;
+            public byte[] TypedHash;
+            public int PasswordAsked;
+            public readonly List<bool> Completed = new List<bool>();
+
+            public IList<DeviceInfo> AvailableDevices { get; set; }
+            public IDeviceConnection DeviceConnection { get; set; }
+            public bool DeviceListVisible { get; private set; }
+            public event EventHandler DeviceListClosed;
+            public void ShowDeviceList() => DeviceListVisible = true;
+            public void OnConnectionComplete(bool connected) => Completed.Add(connected);
+            public void RefreshUI() { }
+            public void OnDeviceIdentificationComplete() { }
+            public void RedrawUIOnRotate() { }
+            public void ShowUnsupportedDeviceUI(DeviceInfo device, bool closeDeviceList) { }
+            public void EnableAppNavigation(bool enable) { }
+            public void ShowTransportPage() { }
+
+            public void ShowRemotePasswordUI(DeviceInfo device, Action<byte[]> onOk)
+            {
+                PasswordAsked++;
+                onOk(TypedHash);
+            }
+
+            public void DismissRemotePasswordUI() { }
+            public byte[] GetHashForSN(string sn) => RememberedHash;
+            public void RedrawOnRotate() { }
+        }
+
+        static AppState Start(UiThread ui, Screens screens)
+        {
+            return ui.Run(() =>
+            {
+                var app = AppState.Create(screens, new BluetoothLE.Droid.Adapter(), screens, ui, screens);
+                app.InitConnection();
+                app.OpenConnection(true);
+                return app;
+            });
+        }
+
+        static byte[] Hash(string password) => SHA1.HashData(Encoding.UTF8.GetBytes(password));
+
+        [Fact]
+        public void OnlyRecorderConnectsByItselfAndItsSettingsReachTheViewModel()
+        {
+            using (var ui = new UiThread())
+            {
+                var recorder = new SimulatedRecorder(14, "A1234") { FirmwareMajor = 4, FirmwareMinor = 5 };
+                RecorderRange.Add(recorder);
+                var screens = new Screens();
+                var app = Start(ui, screens);
+
+                Assert.True(ui.WaitFor(() => app.ConnectionViewModel.ConnectionStatus == ConnectionStatus.Connected));
+                var info = ui.Run(() => app.ConnectionViewModel.DeviceInfo);
+                Assert.Equal(ProductID.MixPre6, info.ProductID);
+                Assert.Equal("A1234", info.SerialNumber);
+                Assert.Equal("4.05", info.DeviceFirmwareVersion);
+                Assert.Equal("1.0.00", info.DongleFirmwareVersion);
+                Assert.Equal(new[] { true }, screens.Completed);
+                Assert.True(ui.WaitFor(() => app.UserSettingsViewModel.trackArms == 0x0033));
+
+                var changed = 0;
+                ui.Run(() => app.UserSettingsViewModel.TrackArmsChanged += (s, e) => changed++);
+                recorder.SetSetting(SimulatedRecorder.SettingRecordTrackArms, 0x0013);
+                Assert.True(ui.WaitFor(() => app.UserSettingsViewModel.trackArms == 0x0013 && changed == 1));
+            }
+        }
+
+        [Fact]
+        public void WrongRememberedPasswordIsRefusedAndTheTypedOneConnects()
+        {
+            using (var ui = new UiThread())
+            {
+                RecorderRange.Add(new SimulatedRecorder(12, "P688") { Password = "secret" });
+                var screens = new Screens { RememberedHash = Hash("old"), TypedHash = Hash("secret") };
+                var app = Start(ui, screens);
+
+                Assert.True(ui.WaitFor(() => app.ConnectionViewModel.ConnectionStatus == ConnectionStatus.Connected));
+                Assert.Equal(1, screens.PasswordAsked);
+            }
+        }
+
+        [Fact]
+        public void RecorderOutOfRangeDisconnectsAndScanningStartsAgain()
+        {
+            using (var ui = new UiThread())
+            {
+                var recorder = new SimulatedRecorder(10, "S664");
+                RecorderRange.Add(recorder);
+                var app = Start(ui, new Screens());
+                Assert.True(ui.WaitFor(() => app.ConnectionViewModel.ConnectionStatus == ConnectionStatus.Connected));
+
+                var statuses = new List<ConnectionStatus>();
+                ui.Run(() => app.ConnectionViewModel.ConnectionStatusChanged += (s, e) => statuses.Add(e.ConnectionStatus));
+                RecorderRange.Remove(recorder);
+
+                Assert.True(ui.WaitFor(() => statuses.Contains(ConnectionStatus.Scanning)));
+                Assert.Equal(ConnectionStatus.NoDevice, statuses[0]);
+                Assert.Null(ui.Run(() => app.ConnectionViewModel.DeviceInfo));
+            }
+        }
+    }
+}
