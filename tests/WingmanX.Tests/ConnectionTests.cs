@@ -97,6 +97,37 @@ namespace WingmanX.Tests
         }
 
         [Fact]
+        public void TakeListIsReadTakeByTakeAndEditsGoBothWays()
+        {
+            using (var ui = new UiThread())
+            {
+                var recorder = new SimulatedRecorder(12, "T688");
+                recorder.AddTake("S1", "1");
+                recorder.AddTake("S1", "2", "noisy");
+                var newest = recorder.AddTake("S2", "1", circled: true);
+                RecorderRange.Add(recorder);
+                var app = Start(ui, new Screens());
+                var complete = 0;
+                ui.Run(() => app.TakeListViewModel.TakeListUpdatesComplete += (s, e) => complete++);
+
+                Assert.True(ui.WaitFor(() => complete > 0));
+                var takes = app.TakeListViewModel.TakeList;
+                Assert.Equal(4, ui.Run(() => takes.Count));
+                var current = ui.Run(() => takes.CurrentTake());
+                Assert.Equal(newest, current.TakeHandle);
+                Assert.Equal(("S2", "1", true, "S2T1.WAV"), ui.Run(() => (current.Scene, current.TakeNumber, current.Circled, current.Filename)));
+                Assert.Equal(("S1", "noisy"), ui.Run(() => (takes.GetTakeByIndex(2).Scene, takes.GetTakeByIndex(2).Notes)));
+                Assert.Equal(4, ui.Run(() => current.TrackNames.NumberPlaybackTracks));   // L, R, inputs 1 and 2 were armed
+
+                ui.Run(() => takes.GetTakeByIndex(3).Notes = "wind");
+                Assert.True(ui.WaitFor(() => recorder.Takes[0].Notes == "wind"));
+
+                recorder.SetTakeParameter(newest, SimulatedRecorder.TakeSceneName, "S9");
+                Assert.True(ui.WaitFor(() => current.Scene == "S9"));
+            }
+        }
+
+        [Fact]
         public void RecorderOutOfRangeDisconnectsAndScanningStartsAgain()
         {
             using (var ui = new UiThread())

@@ -24,7 +24,12 @@ namespace WingmanX.ViewModels
 
 		private MeterType _meterTypesInUse;
 		public int MetersPageVisibleToUser { get; private set; }
-		public bool isMetersVisible { get; set; }
+		private bool _isMetersVisible;
+		public bool isMetersVisible
+		{
+			get { return _isMetersVisible; }
+			set { _isMetersVisible = value; MeterTypesInUse = _meterTypesInUse; }
+		}
 
 		public MeterType MeterTypesInUse
 		{ 
