@@ -12,7 +12,7 @@ namespace WingmanX.Tests
     public class ConnectionTests
     {
         // the screens' part, as plain as the shared layer needs it
-        class Screens : INativeApp, IDeviceListViewModel, IRemotePasswordViewModel
+        internal class Screens : INativeApp, IDeviceListViewModel, IRemotePasswordViewModel
         {
             public byte[] RememberedHash;
             public byte[] TypedHash;
