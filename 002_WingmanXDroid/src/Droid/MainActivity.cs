@@ -34,7 +34,7 @@ namespace WingmanX.Droid
 	/// <summary>
 	/// Main activity.
 	/// </summary>
-	public class MainActivity : AppCompatActivity, IUIActionInvoker, IOnMenuTabClickListener
+	public class MainActivity : AppCompatActivity, IUIActionInvoker, INativeApp, IOnMenuTabClickListener
 	{
 		public bool LogLifecycle = true;
 
@@ -166,14 +166,14 @@ namespace WingmanX.Droid
 			ConnectionStatus connectionStatus = AppState.ConnectionViewModel.ConnectionStatus;
 
 			DroidApp.Instance.autoConnectOnResume     = AppState.AutoConnect;				// store auto connect state for onActivate
-			DroidApp.Instance.openConnectionOnActivate = connectionStatus != ConnectionStatus.DISCONNECTED;
+			DroidApp.Instance.openConnectionOnActivate = connectionStatus != ConnectionStatus.NoDevice;
 
 			// close connection or stop searching
-			if ( connectionStatus == ConnectionStatus.SEARCHING  )
+			if ( connectionStatus == ConnectionStatus.Scanning  )
 			{
 				AppState.StopScanning ();
 			}
-			else if ( connectionStatus != ConnectionStatus.DISCONNECTED )
+			else if ( connectionStatus != ConnectionStatus.NoDevice )
 			{
 				AppState.CloseConnection ();
 			}
@@ -291,7 +291,7 @@ namespace WingmanX.Droid
 		//--------------------------------------------------------------------------------
 		private void ShowSoundReportsTab()
 		{
-			if ( ConnectionViewModel != null && ConnectionViewModel.ConnectionStatus != ConnectionStatus.MIXPRE )
+			if ( ConnectionViewModel != null && !(ConnectionViewModel.ConnectionStatus == ConnectionStatus.Connected && ConnectionViewModel.DeviceInfo?.IsMixPre() == true) )
 			{
 				_bottomBar.SetItems ( Resource.Menu.bottombar_menu_items );
 			}
@@ -315,7 +315,7 @@ namespace WingmanX.Droid
 		{
 			bool visible = true;
 
-            if (ConnectionViewModel.ConnectionStatus == ConnectionStatus.MIXPRE)
+            if (ConnectionViewModel.ConnectionStatus == ConnectionStatus.Connected && ConnectionViewModel.DeviceInfo?.IsMixPre() == true)
             {
                 visible = !UserSettingsViewModel.IsInMusicMode;
             }
@@ -339,9 +339,9 @@ namespace WingmanX.Droid
         //--------------------------------------------------------------------------------
         private void OnFeatureModeChanged(object sender, EventArgs e)
 		{
-			if ( UserSettingsViewModel.DeviceMode == DeviceMode.MSC && !FileTransferModePopupShowing ) 
+			if ( UserSettingsViewModel.DeviceMode == DeviceMode.FileTransfer && !FileTransferModePopupShowing ) 
 			{
-				AlertDialog.Builder builder = new AlertDialog.Builder(this);
+				Android.App.AlertDialog.Builder builder = new Android.App.AlertDialog.Builder(this);
 				builder.SetMessage("File Transfer Mode\n\nWingman cannot connect to a device in File Transfer Mode.");
 				builder.SetCancelable(false);
 				builder.SetPositiveButton("OK", (s, ev) => 
@@ -364,6 +364,24 @@ namespace WingmanX.Droid
 			ShowTakeListTab ();
 		}
         //--------------------------------------------------------------------------------
+        // INativeApp: the bottom bar tabs are enabled or disabled together.
+        //--------------------------------------------------------------------------------
+        public void EnableAppNavigation(bool enable)
+        {
+            int[] menuIDs = { Resource.Id.menu_meter_mixer, Resource.Id.menu_take_list, Resource.Id.menu_sound_reports, Resource.Id.menu_about };
+
+            foreach (int menuID in menuIDs)
+            {
+                View element = _bottomBar.FindViewById(menuID);
+
+                if (element != null)
+                {
+                    element.Enabled = enable;
+                }
+            }
+        }
+
+        //--------------------------------------------------------------------------------
         //--------------------------------------------------------------------------------
         public void ShowTransportPage()
         {
@@ -375,7 +393,7 @@ namespace WingmanX.Droid
 
 			if ( ConnectionViewModel != null )
 			{
-				if (ConnectionViewModel.ConnectionStatus == ConnectionStatus.DISCONNECTED || ConnectionStatus.SEARCHING == ConnectionViewModel.ConnectionStatus)
+				if (ConnectionViewModel.ConnectionStatus == ConnectionStatus.NoDevice || ConnectionStatus.Scanning == ConnectionViewModel.ConnectionStatus)
 				{
 					TransportAndMeterScrollerFragment fragment = SupportFragmentManager.FindFragmentByTag(Resource.Id.menu_meter_mixer.ToString()) as TransportAndMeterScrollerFragment;
 					fragment?.ShowTransportPage();

@@ -132,20 +132,20 @@ namespace WingmanX.Droid
             {
                 switch ((CLSettingsListID)i)
                 {
-                    case CLSettingsListID.MixOption:
+                    case CLSettingsListID.SoundReportInfoDate:
                         TextView tFld = (TextView)this.soundTable.FindViewWithTag(i);
                         if (tFld == null)
                             continue;
 
                         outState.PutString(i.ToString(), tFld.Text);
                         continue;
-                    case CLSettingsListID.Print2Take:
-                    case CLSettingsListID.Timecode:
-                    case CLSettingsListID.IndexSize:
-                    case CLSettingsListID.MetaDate:
-                    case CLSettingsListID.MetaTime:
-                    case CLSettingsListID.Keywords:
-                    case CLSettingsListID.FrameRate:
+                    case CLSettingsListID.SoundReportInfoRoll:
+                    case CLSettingsListID.SoundReportInfoFileTypeCF:
+                    case CLSettingsListID.SoundReportInfoFileTypeSD:
+                    case CLSettingsListID.SoundReportInfoSampleRate:
+                    case CLSettingsListID.SoundReportInfoBitDepth:
+                    case CLSettingsListID.SoundReportInfoToneLevel:
+                    case CLSettingsListID.SoundReportInfoFrameRate:
 
                         Spinner dFld = (Spinner)this.soundTable.FindViewWithTag(i);
 
@@ -211,13 +211,13 @@ namespace WingmanX.Droid
 
             switch (args.Result)
             {
-                case CLSoundReportStatus.Success:
+                case CLSoundReportStatus.CreatedSuccessfully:
                     dlg = AlertFactory.CreateWithOk(base.Activity, "Save Complete", "Sound Report successfully generated.");
                     break;
-                case CLSoundReportStatus.NoWAVsFound:
+                case CLSoundReportStatus.FailedNoWavFiles:
                     dlg = AlertFactory.CreateWithOk(base.Activity, "Save Failed", "No WAV files found in record folder.");
                     break;
-                case CLSoundReportStatus.RecordFolderNotFound:
+                case CLSoundReportStatus.FailedInvalidFolder:
                     dlg = AlertFactory.CreateWithOk(base.Activity, "Save Failed", "Record folder not found.");
                     break;
                 default:
@@ -259,7 +259,7 @@ namespace WingmanX.Droid
 
         private void updateSettingFromSelector(CLSettingsListID setting, byte pos)
         {
-            this.UpdateCurrentSetting(setting, CLSettingsListSetAction.SetSelectedIndex, pos, string.Empty);
+            this.UpdateCurrentSetting(setting, CLSettingsListSetAction.SelectItemAtIndex, pos, string.Empty);
         }
 
         private void updateSelectedMedia(CLSettingsListID setting, byte pos)
@@ -273,7 +273,7 @@ namespace WingmanX.Droid
         private void updateSettingFromEditText(CLSettingsListID setting, byte pos, string value, View currentView)
         {
             DisplayUtils.hideSoftKeyboard(Context, currentView);
-            this.UpdateCurrentSetting(setting, CLSettingsListSetAction.SetStringContent, pos, value);
+            this.UpdateCurrentSetting(setting, CLSettingsListSetAction.EditAddItem, pos, value);
         }
 
         private void updateEmailTarget(CLSettingsListID setting, byte pos, string value, View currentView)
@@ -291,7 +291,7 @@ namespace WingmanX.Droid
             DynStringList dynString = this.soundReportsViewModel.dynSettingsList.GetDynStringListbyID(args.listID);
             switch (args.listID)
             {
-                case CLSettingsListID.MixOption:
+                case CLSettingsListID.SoundReportInfoDate:
                     TextView tFld = (TextView)this.soundTable.FindViewWithTag((int)args.listID);
 
                     switch (args.selectedIndex)
@@ -307,13 +307,13 @@ namespace WingmanX.Droid
                             break;
                     }
                     break;
-                case CLSettingsListID.Print2Take:
-                case CLSettingsListID.Timecode:
-                case CLSettingsListID.IndexSize:
-                case CLSettingsListID.MetaDate:
-                case CLSettingsListID.MetaTime:
-                case CLSettingsListID.Keywords:
-                case CLSettingsListID.FrameRate:
+                case CLSettingsListID.SoundReportInfoRoll:
+                case CLSettingsListID.SoundReportInfoFileTypeCF:
+                case CLSettingsListID.SoundReportInfoFileTypeSD:
+                case CLSettingsListID.SoundReportInfoSampleRate:
+                case CLSettingsListID.SoundReportInfoBitDepth:
+                case CLSettingsListID.SoundReportInfoToneLevel:
+                case CLSettingsListID.SoundReportInfoFrameRate:
                     {
                         Spinner sFld = (Spinner)this.soundTable.FindViewWithTag((int)args.listID);
                         sFld.SetSelection(dynString.selectedIndexOnDevice);
@@ -634,7 +634,30 @@ namespace WingmanX.Droid
         public ISoundReportsViewModel SoundReportsViewModel
         {
             get { return this.soundReportsViewModel; }
-            set { this.soundReportsViewModel = value; }
+            set
+            {
+                if (this.soundReportsViewModel != null)
+                {
+                    this.updateDynSetting -= this.soundReportsViewModel.OnDynSettingChanged;
+                    this.onCreateReport -= this.soundReportsViewModel.OnCreateReport;
+                    this.soundReportsViewModel.DynSettingsListChanged -= this.OnDynSettingsListChanged;
+                    this.soundReportsViewModel.OnRecievedReportStatus -= this.OnRecievedReportStatus;
+                    this.soundReportsViewModel.OnRecievedDriveStatus -= this.OnRecievedDriveStatus;
+                    this.soundReportsViewModel.OnShouldSendEmail -= this.OnShouldSendEmail;
+                }
+
+                this.soundReportsViewModel = value;
+
+                if (this.soundReportsViewModel != null)
+                {
+                    this.updateDynSetting += this.soundReportsViewModel.OnDynSettingChanged;
+                    this.onCreateReport += this.soundReportsViewModel.OnCreateReport;
+                    this.soundReportsViewModel.DynSettingsListChanged += this.OnDynSettingsListChanged;
+                    this.soundReportsViewModel.OnRecievedReportStatus += this.OnRecievedReportStatus;
+                    this.soundReportsViewModel.OnRecievedDriveStatus += this.OnRecievedDriveStatus;
+                    this.soundReportsViewModel.OnShouldSendEmail += this.OnShouldSendEmail;
+                }
+            }
         }
 
         /////////////////////////////////////////////////////////////////////////
@@ -642,7 +665,20 @@ namespace WingmanX.Droid
         public IUserSettingsViewModel UserSettingsViewModel
         {
             get { return this.userSettingsViewModel; }
-            set { this.userSettingsViewModel = value; }
+            set
+            {
+                if (this.userSettingsViewModel != null)
+                {
+                    this.updateUrgentFlags -= this.userSettingsViewModel.OnUpdateUrgentFlags;
+                }
+
+                this.userSettingsViewModel = value;
+
+                if (this.userSettingsViewModel != null)
+                {
+                    this.updateUrgentFlags += this.userSettingsViewModel.OnUpdateUrgentFlags;
+                }
+            }
         }
 
         public IConnectionViewModel ConnectionViewModel

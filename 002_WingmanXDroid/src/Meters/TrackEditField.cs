@@ -158,7 +158,7 @@ namespace WingmanX.Droid.Meters
 
 			if (!Meter.Enabled) {
 				next = Color.Black;
-			} else if (Meter.DispExtras.HasFlag(MeterSpecialDisplayInfo.Solo)) {
+			} else if (Meter.DispExtras.HasFlag(MeterSpecialDisplayInfo.BLUE_METER)) {
 				next = Color.Blue;
 			} else if (Meter.Armed) {
 				next = Color.Red;

@@ -266,7 +266,7 @@ namespace WingmanX.Droid
                 PauseButtonTimer.Stop();
             }
 
-            if (TransportViewModel.TransportStatus == TransportStatus.Pending)
+            if (TransportViewModel.TransportStatus == TransportStatus.RecPending)
             {
                 RecPendingTimer.Start();
             }
@@ -291,16 +291,16 @@ namespace WingmanX.Droid
 
             bool inMusicMode = UserSettingsViewModel.IsInMusicMode;
 
-            falseButton.Enabled = (inMusicMode || UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.Circle));
+            falseButton.Enabled = (inMusicMode || UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.FalseTakeEnabled));
 
-            bool notesEnabled = (!inMusicMode && UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.Notes));
+            bool notesEnabled = (!inMusicMode && UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.NotesVisible));
 
             ViewStates showAllFields = inMusicMode ? ViewStates.Invisible : ViewStates.Gone;
             if (currentSceneField != null)
             {
                 // update display of labels
-                currentSceneLabel.Text = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.SceneTake) ? "SCENE" : "NAME";
-                currentTakeLabel.Text = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.SceneTake) ? "TAKE" : "NUMBER";
+                currentSceneLabel.Text = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.SceneTakeLabels) ? "SCENE" : "NAME";
+                currentTakeLabel.Text = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.SceneTakeLabels) ? "TAKE" : "NUMBER";
 
                 currentLabel.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
                 currentTakeLabel.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
@@ -308,10 +308,10 @@ namespace WingmanX.Droid
                 currentSceneLabel.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
                 currentSceneField.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
                 currentNotesField.Visibility = notesEnabled ? ViewStates.Visible : showAllFields;
-                currentNotesLabel.Visibility = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.Notes) ? ViewStates.Visible : ViewStates.Gone;
+                currentNotesLabel.Visibility = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.NotesVisible) ? ViewStates.Visible : ViewStates.Gone;
 
-                nextSceneLabel.Text = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.SceneTake) ? "SCENE" : "NAME";
-                nextTakeLabel.Text = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.SceneTake) ? "TAKE" : "NUMBER";
+                nextSceneLabel.Text = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.SceneTakeLabels) ? "SCENE" : "NAME";
+                nextTakeLabel.Text = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.SceneTakeLabels) ? "TAKE" : "NUMBER";
 
                 nextLabel.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
                 nextTakeLabel.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
@@ -319,7 +319,7 @@ namespace WingmanX.Droid
                 nextSceneLabel.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
                 nextSceneField.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
                 nextNotesField.Visibility = notesEnabled ? ViewStates.Visible : showAllFields;
-                nextNotesLabel.Visibility = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.Notes) ? ViewStates.Visible : ViewStates.Gone;
+                nextNotesLabel.Visibility = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.NotesVisible) ? ViewStates.Visible : ViewStates.Gone;
             }
             updateTransportModeImage();
             UpdateTimecodeText();
@@ -374,7 +374,7 @@ namespace WingmanX.Droid
                 }
                 else
                 {
-                    updateTransport(this, new TransportStatusArgs(TransportStatus.Recording));
+                    updateTransport(this, new TransportStatusArgs(TransportStatus.Record));
                 }
             }
         }
@@ -383,7 +383,7 @@ namespace WingmanX.Droid
         {
             if (IsConnected == false) { return; }
 
-            updateTransport(this, new TransportStatusArgs(TransportStatus.Stopped));
+            updateTransport(this, new TransportStatusArgs(TransportStatus.Stop));
         }
 
         private void circleButtonAction(object sender, System.EventArgs e)
@@ -445,7 +445,7 @@ namespace WingmanX.Droid
             }
             else
             {
-                updateTransport(this, new TransportStatusArgs(TransportStatus.Playing));
+                updateTransport(this, new TransportStatusArgs(TransportStatus.Play));
             }
         }
 
@@ -473,7 +473,7 @@ namespace WingmanX.Droid
 
         private void ConnectionButtonAction(object sender, System.EventArgs e)
         {
-            AppState.Instance.OpenConnection();
+            AppState.Instance.OpenConnection(false);
             AppState.Instance.DeviceListViewModel.ShowDeviceList();
         }
 
@@ -493,7 +493,7 @@ namespace WingmanX.Droid
                 isPlaying = TransportViewModel.TransportStatus.IsPlaying();
                 isPaused = TransportViewModel.TransportStatus.IsPaused();
                 isStopped = TransportViewModel.TransportStatus.IsStopped();
-                isPending = TransportViewModel.TransportStatus == TransportStatus.Pending;
+                isPending = TransportViewModel.TransportStatus == TransportStatus.RecPending;
             }
 
             timecodeBlockLayout.Background = Context.GetDrawable(isRecording ? Resource.Drawable.bg_timecodeblock_recording : Resource.Drawable.bg_timecodeblock);
@@ -554,22 +554,13 @@ namespace WingmanX.Droid
 
             switch (e.ConnectionStatus)
             {
-                case ConnectionStatus.Disconnected:
+                case ConnectionStatus.NoDevice:
                     connectionButton.SetImageResource(Resource.Drawable.connection_red);
                     ResetTimeCodeText();
                     break;
                 case ConnectionStatus.Connecting:
                     connectionButton.SetImageResource(Resource.Drawable.connection_red);
                     ResetTimeCodeText();
-                    break;
-                case ConnectionStatus.Disconnecting:
-                    connectionButton.SetImageResource(Resource.Drawable.connection_red);
-                    break;
-                case ConnectionStatus.ErrorDisabledControl:
-                    connectionButton.SetImageResource(Resource.Drawable.connection_yellow);
-                    break;
-                case ConnectionStatus.ErrorIgnoreDevice:
-                    connectionButton.SetImageResource(Resource.Drawable.connection_red_bg);
                     break;
                 case ConnectionStatus.Connected:
                     connectionButton.SetImageResource(Resource.Drawable.connection_green);
@@ -625,7 +616,26 @@ namespace WingmanX.Droid
                 }
             }
         }
-        public WingmanX.ViewModels.ITransportViewModel TransportViewModel { get { return transportViewModel; } private set { transportViewModel = value; } }
+        public WingmanX.ViewModels.ITransportViewModel TransportViewModel
+        {
+            get { return transportViewModel; }
+            private set
+            {
+                if (this.transportViewModel != null)
+                {
+                    this.updateTransport -= this.transportViewModel.OnSetTransport;
+                    this.transportViewModel.TransportControlError -= this.OnTransportControlError;
+                    this.transportViewModel.TransportChanged -= this.OnTransportChanged;
+                }
+                this.transportViewModel = value;
+                if (this.transportViewModel != null)
+                {
+                    this.updateTransport += this.transportViewModel.OnSetTransport;
+                    this.transportViewModel.TransportControlError += this.OnTransportControlError;
+                    this.transportViewModel.TransportChanged += this.OnTransportChanged;
+                }
+            }
+        }
         public WingmanX.ViewModels.IUserSettingsViewModel UserSettingsViewModel
         {
             get { return userSettingsViewModel; }

@@ -18,7 +18,7 @@ namespace WingmanX.Droid.Meters
     {
         public Color enableTextColor { get; set; } = Color.White;
 
-        public MeterBallistics ballistic = MeterBallistics.Static;
+        public MeterBallistics ballistic = MeterBallistics.PeakVU;
         private int peakOnlyDecayTimer;
         private int peakDotDecayTimer;
         private int peakDotDecayRate;
@@ -184,7 +184,7 @@ namespace WingmanX.Droid.Meters
 
             trackNameLabel.SetText(" " + Meter.TrackName, TextView.BufferType.Normal);
 
-            trackNameLabel.SetTextColor(Meter.DispExtras.HasFlag(MeterSpecialDisplayInfo.DisableSignalEdit)
+            trackNameLabel.SetTextColor(Meter.DispExtras.HasFlag(MeterSpecialDisplayInfo.DARK_TRACK_NAME_TEXT)
                 ? darkenedTrackNameColor
                 : trackNameColor);
 
@@ -422,7 +422,7 @@ namespace WingmanX.Droid.Meters
 
             if (!Meter.Enabled)
                 color = Color.Black;
-            else if (Meter.DispExtras.HasFlag(MeterSpecialDisplayInfo.MuteActive))
+            else if (Meter.DispExtras.HasFlag(MeterSpecialDisplayInfo.BLUE_METER))
                 color = Color.Blue;
             else if (Meter.Armed)
                 color = Color.Red;
@@ -484,10 +484,10 @@ namespace WingmanX.Droid.Meters
             Color circleColor = Color.Transparent;
             switch (mixMode)
             {
-                case AutoMixerMode.Inclusive:
+                case AutoMixerMode.MixAssist:
                     circleColor = Color.Green;
                     break;
-                case AutoMixerMode.Exclusive:
+                case AutoMixerMode.DuganAutoMix:
                     circleColor = Color.Magenta;
                     break;
             }

@@ -57,7 +57,7 @@ namespace WingmanX.Droid.SoundReports
         {
             if (updateDevice && updateSetting != null)
             {
-                updateSetting(field, (byte)SelectedItemPosition);
+                updateSetting((CLSettingsListID)field, (byte)SelectedItemPosition);
             }
             updateDevice = false;
         }

@@ -36,8 +36,9 @@ namespace WingmanX.Droid.SoundReports
         {
             this.doneAction = doneAction;
             this.field = field;
+            this.BackClickedCallback = OnBackClicked;
             var sr = soundReport.SoundReports.GetFromField(field);
-            this.setting = soundReport.dynSettingsList.GetDynStringListbyID(field);
+            this.setting = soundReport.dynSettingsList.GetDynStringListbyID((CLSettingsListID)field);
 
             this.SetBackgroundColor(DroidApp.lightPrimary);
             this.SetPadding(0, 10, 10, 10);
@@ -84,7 +85,7 @@ namespace WingmanX.Droid.SoundReports
         {
             if (e.ActionId == ImeAction.Done && doneAction != null && setting != null)
             {
-                doneAction(field, (byte)setting.selectedIndexOnDevice, Text, this);
+                doneAction((CLSettingsListID)field, (byte)setting.selectedIndexOnDevice, Text, this);
                 ClearFocus();
             }
         }
@@ -98,7 +99,7 @@ namespace WingmanX.Droid.SoundReports
             }
             else if (saveWhenFocusChanges)
             {
-                doneAction(field, (byte)setting.selectedIndexOnDevice, Text, this);
+                doneAction((CLSettingsListID)field, (byte)setting.selectedIndexOnDevice, Text, this);
                 WingmanX.Droid.Utilities.DisplayUtils.hideSoftKeyboard(Context, this);
             }
             else

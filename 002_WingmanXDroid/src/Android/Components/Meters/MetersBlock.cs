@@ -272,15 +272,15 @@ namespace WingmanX.Droid.Meters
 
             c.userAllowedToNameTrack = (isTabletOrHorizontalOnlyConfiguration &&
                                  !IsEditingTrackName &&
-                                 userSettingsViewModel.ChannelFeaturesEnabled.HasFlag(ModeEnabledChannelOptions.TrackNameEditing));
+                                 userSettingsViewModel.ChannelFeaturesEnabled.HasFlag(ModeEnabledChannelOptions.TrackNamesEditable));
 
             if (m.ShortLabel == "L" || m.ShortLabel == "R")
             {
                 c.userAllowedToArm = (isTabletOrHorizontalOnlyConfiguration &&
                                          !IsRecording &&
-                                         userSettingsViewModel.RecordFeaturesEnabled.HasFlag(ModeEnabledRecordOptions.LRArming));
+                                         userSettingsViewModel.RecordFeaturesEnabled.HasFlag(ModeEnabledRecordOptions.LRDisarmableUnlinkable));
 
-                if (WingmanX.ViewModels.UserSettingsViewModel.IsInMusicMode)
+                if (userSettingsViewModel.IsInMusicMode)
                 {
                     c.userAllowedToNameTrack = false;
                 }
@@ -290,7 +290,7 @@ namespace WingmanX.Droid.Meters
             {
                 c.userAllowedToArm = (isTabletOrHorizontalOnlyConfiguration &&
                                          !IsRecording &&
-                                         userSettingsViewModel.RecordFeaturesEnabled.HasFlag(ModeEnabledRecordOptions.Arming));
+                                         userSettingsViewModel.RecordFeaturesEnabled.HasFlag(ModeEnabledRecordOptions.ISOsArmable));
             }
         }
 
@@ -716,7 +716,7 @@ namespace WingmanX.Droid.Meters
 
             for (int i = 0; i < meters.Length; i++)
             {
-                if (meters[i] != null && meters[i].Type == MeterType.AutomixBus)
+                if (meters[i] != null && meters[i].Type == MeterType.InputMeters)
                 {
                     return true;
                 }

@@ -221,48 +221,48 @@ namespace WingmanX.Droid.TakeList
 
             switch (args.takeParameter)
             {
-                case CLTakeParameter.takeName:
+                case CLTakeParameter.FileName:
                     {
                         TextView tv = (TextView)takeTable.FindViewWithTag("Filename:");
                         tv.Text = take.Filename;
                         break;
                     }
 
-                case CLTakeParameter.takeNumber:
+                case CLTakeParameter.TakeNumber:
                     {
                         UnfocusableEditText edit = (UnfocusableEditText)takeTable.FindViewWithTag("Take:");
                         edit.Text = take.TakeNumber;
                         break;
                     }
 
-                case CLTakeParameter.scene:
+                case CLTakeParameter.SceneName:
                     {
                         UnfocusableEditText edit = (UnfocusableEditText)takeTable.FindViewWithTag("Scene:");
                         edit.Text = take.Scene;
                         break;
                     }
 
-                case CLTakeParameter.notes:
+                case CLTakeParameter.Notes:
                     {
                         UnfocusableEditText edit = (UnfocusableEditText)takeTable.FindViewWithTag("Notes:");
                         edit.Text = take.Notes;
                         break;
                     }
 
-                case CLTakeParameter.recordTracks:
+                case CLTakeParameter.PlaybackTrackBitmap:
                     {
                         updateRecordTracks(take);
                         break;
                     }
 
-                case CLTakeParameter.circled:
+                case CLTakeParameter.CircleTake:
                     {
                         TakeCircleSwitch tc = (TakeCircleSwitch)takeTable.FindViewWithTag("takeCircle");
                         tc.IsCircled = take.Circled;
                         break;
                     }
 
-                case CLTakeParameter.trackName:
+                case CLTakeParameter.TrackName:
                     {
                         int index = take.TrackNames.GetTrackIndexFromCLinkIndex((int)args.trackNameCLinkIndex);
                         UnfocusableEditText edit = (UnfocusableEditText)takeTable.FindViewWithTag(TakeListHelper.TrackNames[index]);
@@ -270,11 +270,6 @@ namespace WingmanX.Droid.TakeList
                         {
                             edit.Text = take.TrackNames[index];
                         }
-                        break;
-                    }
-
-                case CLTakeParameter.active:
-                    {
                         break;
                     }
 
@@ -299,7 +294,12 @@ namespace WingmanX.Droid.TakeList
 
         private void onTransportStatusChanged(object sender, EventArgs e)
         {
+            if (takeTable == null)
+            {
+                return;
+            }
 
+            SetStateOfTextFields();
         }
 
         private void updateRecordTracks(Take take)
@@ -323,36 +323,9 @@ namespace WingmanX.Droid.TakeList
                         break;
                     }
 
-                    case ProductID.MixPre8T:
-                    {
-                        recordTrackBitmap = 65535;
-                        break;
-                    }
-
                     case ProductID.MixPre10T:
                     {
                         recordTrackBitmap = 65535;
-                        break;
-                    }
-
-                    case ProductID.DR40v1:
-                    case ProductID.DR40v2:
-                    {
-                        recordTrackBitmap = 31;
-                        break;
-                    }
-
-                    case ProductID.DR60Dmk4v1:
-                    case ProductID.DR60Dmk4v2:
-                    {
-                        recordTrackBitmap = 255;
-                        break;
-                    }
-
-                    case ProductID.DR70Dv1:
-                    case ProductID.DR70Dv2:
-                    {
-                        recordTrackBitmap = 4095;
                         break;
                     }
                 }

@@ -8,7 +8,7 @@ using WingmanX.Models.Transport;
 using WingmanX.ViewModels;
 using WingmanX.Droid.HelperViews;
 using WingmanX.Droid.TakeList;
-using static WingmanX.Droid.DisplayUtils;
+using static WingmanX.Droid.Utilities.DisplayUtils;
 
 using Android.App;
 using Android.Graphics;
@@ -182,7 +182,7 @@ namespace WingmanX.Droid.Utilities
             Take currentTake = TakeListViewModel?.TakeList?.CurrentTake();
             Take nextTake = TakeListViewModel?.TakeList?.NextTake();
 
-            if (e.takeParameter == CLTakeParameter.Name && currentTake != null && currentTake.TakeHandle == e.takeHandle)
+            if (e.takeParameter == CLTakeParameter.FileName && currentTake != null && currentTake.TakeHandle == e.takeHandle)
             {
                 currentFileName.Text = currentTake.Filename;
                 EnableTakeTextUI();
@@ -192,7 +192,7 @@ namespace WingmanX.Droid.Utilities
             switch (e.takeParameter)
             {
                 // No filename used.
-                case CLTakeParameter.Scene:
+                case CLTakeParameter.SceneName:
                     if (currentTake != null && currentTake.TakeHandle == e.takeHandle)
                     {
                         currentSceneField.Text = currentTake.Scene;

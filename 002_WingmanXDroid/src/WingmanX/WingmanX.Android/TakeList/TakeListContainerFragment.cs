@@ -183,7 +183,15 @@ namespace WingmanX.Droid
 
 			set
 			{
+				if (userSettingsViewModel != null)
+				{
+					updateUrgentFlags -= userSettingsViewModel.OnUpdateUrgentFlags;
+				}
 				userSettingsViewModel = value;
+				if (userSettingsViewModel != null)
+				{
+					updateUrgentFlags += userSettingsViewModel.OnUpdateUrgentFlags;
+				}
 			}
 		}
 
