@@ -1,5 +1,5 @@
-// Stand-in for Android (Mono.Android / Support library): Android.App (application, activities, dialogs) and the
-// Support library's fragments, used to run the app on this machine. The host drives the lifecycle calls.
+// Stand-in for Android (Mono.Android / Support library) used to run the app on this machine: Android.App and the Support fragments.
+// The host drives the lifecycle calls.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,11 +20,8 @@ namespace Android.App
         public string Label { get; set; }
         public string Theme { get; set; }
         public string Icon { get; set; }
-        public string Name { get; set; }
         public bool MainLauncher { get; set; }
-        public bool Exported { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
-        public ScreenOrientation ScreenOrientation { get; set; } = ScreenOrientation.Unspecified;
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -33,9 +30,6 @@ namespace Android.App
         public string Label { get; set; }
         public string Theme { get; set; }
         public string Icon { get; set; }
-        public string Name { get; set; }
-        public bool AllowBackup { get; set; }
-        public bool Debuggable { get; set; }
     }
 
     public partial class Application : ContextWrapper
@@ -47,7 +41,6 @@ namespace Android.App
         public static Context Context => AndroidHost.Current?.AppContext;
 
         public virtual void OnCreate() { }
-        public virtual void OnTerminate() { }
         public virtual void OnConfigurationChanged(Configuration newConfig) { }
     }
 
@@ -79,7 +72,6 @@ namespace Android.App
         public ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
         public bool IsFinishing { get; private set; }
         public bool IsDestroyed { get; private set; }
-        public string Title { get; set; }
 
         public virtual void SetContentView(int layoutResID)
         {
@@ -152,16 +144,11 @@ namespace Android.App
         internal bool Cancelable { get; private set; } = true;
         internal string TitleText { get; private set; }
         public View CurrentFocus => Window.FocusedView;
-        public event EventHandler DismissEvent;
-        public event EventHandler CancelEvent;
 
         public void SetCancelable(bool flag) => Cancelable = flag;
-        public void SetCanceledOnTouchOutside(bool cancel) { }
         public virtual void SetTitle(string title) => TitleText = title;
         public void SetContentView(View view) => Window.SetContentView(view, null);
-        public void SetContentView(int layoutResID) => SetContentView(LayoutInflater.From(Context).Inflate(layoutResID, null));
         public View FindViewById(int id) => Window.FindViewById(id);
-        public T FindViewById<T>(int id) where T : View => (T)Window.FindViewById(id);
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
@@ -177,7 +164,7 @@ namespace Android.App
 
         public void Show()
         {
-            var host = AndroidHost.Require();
+            var host = Context.Host;
             if (!host.IsUiThread) throw new Android.Util.AndroidRuntimeException("Can't create handler inside thread that has not called Looper.prepare()");
             if (IsShowing) return;
             Create();
@@ -189,23 +176,20 @@ namespace Android.App
 
         public void Dismiss()
         {
-            var host = AndroidHost.Require();
+            var host = Context.Host;
             if (!host.IsUiThread) { host.Post(Dismiss, 0); return; }
             if (!IsShowing) return;
             IsShowing = false;
             Window.Detach();
             host.RemoveDialog(this);
             OnStop();
-            DismissEvent?.Invoke(this, EventArgs.Empty);
         }
 
         public void Cancel()
         {
-            CancelEvent?.Invoke(this, EventArgs.Empty);
             Dismiss();
         }
 
-        public void Hide() => Dismiss();
     }
 
     public partial class AlertDialog : Dialog
@@ -238,7 +222,6 @@ namespace Android.App
 
         public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler) => buttons[whichButton] = (text, handler);
 
-        public Button GetButton(int whichButton) => buttonViews.TryGetValue(whichButton, out var b) ? b : null;
 
         internal void SetMultiChoiceItems(string[] items, bool[] checkedItems, EventHandler<DialogMultiChoiceClickEventArgs> handler)
         {
@@ -298,7 +281,6 @@ namespace Android.App
             readonly int theme;
             string title, message;
             bool cancelable = true;
-            View view;
             string[] items;
             bool[] checkedItems;
             EventHandler<DialogMultiChoiceClickEventArgs> multiChoice;
@@ -311,10 +293,8 @@ namespace Android.App
             public Builder SetTitle(string title) { this.title = title; return this; }
             public Builder SetMessage(string message) { this.message = message; return this; }
             public Builder SetCancelable(bool cancelable) { this.cancelable = cancelable; return this; }
-            public Builder SetView(View view) { this.view = view; return this; }
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { buttons[(int)DialogButtonType.Positive] = (text, handler); return this; }
+                public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { buttons[(int)DialogButtonType.Positive] = (text, handler); return this; }
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { buttons[(int)DialogButtonType.Negative] = (text, handler); return this; }
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { buttons[(int)DialogButtonType.Neutral] = (text, handler); return this; }
 
             public Builder SetMultiChoiceItems(string[] items, bool[] checkedItems, EventHandler<DialogMultiChoiceClickEventArgs> handler)
             {
@@ -328,7 +308,6 @@ namespace Android.App
                 if (title != null) d.SetTitle(title);
                 if (message != null) d.SetMessage(message);
                 d.SetCancelable(cancelable);
-                if (view != null) d.SetView(view);
                 if (items != null) d.SetMultiChoiceItems(items, checkedItems, multiChoice);
                 foreach (var b in buttons) d.SetButton(b.Key, b.Value.Item1, b.Value.Item2);
                 return d;
@@ -346,7 +325,6 @@ namespace Android.App
     public partial class ProgressDialog : AlertDialog
     {
         public ProgressDialog(Context context) : base(context) { }
-        public ProgressDialog(Context context, int theme) : base(context, theme) { }
         public bool Indeterminate { get; set; } = true;
 
         public static ProgressDialog Show(Context context, string title, string message, bool indeterminate, bool cancelable)
@@ -399,19 +377,11 @@ namespace Android.Support.V4.App
         public FragmentActivity Activity => Manager?.Activity;
         public Context Context => Activity;
         public View View { get; internal set; }
-        public string Tag => TagName;
-        public int Id => ContainerId;
-        public Bundle Arguments { get; set; }
         public bool IsAdded => Added && Manager != null;
-        public bool IsHidden => false;
-        public bool IsResumed => State == FragmentStates.Resumed;
         public bool IsVisible => IsAdded && View != null && View.IsAttachedToWindow && View.Visibility == ViewStates.Visible;
-        public Fragment ParentFragment => Manager?.Parent;
-        public FragmentManager FragmentManager => Manager;
         public FragmentManager ChildFragmentManager => child ??= new FragmentManager(null, this) { HostState = State };
         internal FragmentManager ChildIfAny => child;
         public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
-        public Resources Resources => Context.Resources;
 
         public void StartActivity(Intent intent)
         {
@@ -419,18 +389,12 @@ namespace Android.Support.V4.App
             Activity.StartActivity(intent);
         }
 
-        public virtual void OnAttach(Context context) { }
-        public virtual void OnCreate(Bundle savedInstanceState) { }
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
-        public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
-        public virtual void OnActivityCreated(Bundle savedInstanceState) { }
         public virtual void OnStart() { }
         public virtual void OnResume() { }
         public virtual void OnPause() { }
         public virtual void OnStop() { }
         public virtual void OnDestroyView() { }
-        public virtual void OnDestroy() { }
-        public virtual void OnDetach() { }
         public virtual void OnSaveInstanceState(Bundle outState) { }
 
         public override string ToString() => GetType().Name + (TagName != null ? " tag=" + TagName : "");
@@ -439,20 +403,15 @@ namespace Android.Support.V4.App
     public abstract partial class FragmentTransaction : Java.Lang.Object
     {
         public abstract FragmentTransaction Add(int containerViewId, Fragment fragment, string tag);
-        public abstract FragmentTransaction Add(Fragment fragment, string tag);
         public abstract FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag);
-        public abstract FragmentTransaction Replace(int containerViewId, Fragment fragment);
-        public abstract FragmentTransaction Remove(Fragment fragment);
         public abstract FragmentTransaction AddToBackStack(string name);
         public abstract int Commit();
-        public abstract int CommitAllowingStateLoss();
-        public abstract void CommitNow();
     }
 
     /// <summary>One transaction: run when the UI queue gets to it (or at ExecutePendingTransactions); reversible when on the back stack.</summary>
     internal sealed class BackStackRecord : FragmentTransaction
     {
-        enum OpKind { Add, Replace, Remove }
+        enum OpKind { Add, Replace }
         readonly FragmentManager manager;
         readonly List<(OpKind kind, int container, Fragment fragment, string tag)> ops = new List<(OpKind, int, Fragment, string)>();
         readonly List<(Fragment fragment, int container, string tag)> replaced = new List<(Fragment, int, string)>();
@@ -461,10 +420,7 @@ namespace Android.Support.V4.App
         public BackStackRecord(FragmentManager manager) { this.manager = manager; }
 
         public override FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) { ops.Add((OpKind.Add, containerViewId, fragment, tag)); return this; }
-        public override FragmentTransaction Add(Fragment fragment, string tag) => Add(0, fragment, tag);
         public override FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) { ops.Add((OpKind.Replace, containerViewId, fragment, tag)); return this; }
-        public override FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
-        public override FragmentTransaction Remove(Fragment fragment) { ops.Add((OpKind.Remove, fragment.ContainerId, fragment, fragment.TagName)); return this; }
         public override FragmentTransaction AddToBackStack(string name) { toBackStack = true; return this; }
 
         public override int Commit()
@@ -473,13 +429,6 @@ namespace Android.Support.V4.App
             committed = true;
             manager.Enqueue(Run);
             return toBackStack ? manager.BackStackEntryCount : -1;
-        }
-        public override int CommitAllowingStateLoss() => Commit();
-        public override void CommitNow()
-        {
-            if (committed) throw new Java.Lang.IllegalStateException("commit already called");
-            committed = true;
-            Run();
         }
 
         void Run()
@@ -499,10 +448,6 @@ namespace Android.Support.V4.App
                         }
                         manager.AddFragment(op.fragment, op.container, op.tag);
                         break;
-                    case OpKind.Remove:
-                        replaced.Add((op.fragment, op.container, op.tag));
-                        manager.RemoveFragment(op.fragment, toBackStack);
-                        break;
                 }
             }
             if (toBackStack) manager.PushBackStack(this);
@@ -512,7 +457,7 @@ namespace Android.Support.V4.App
         internal void Reverse()
         {
             foreach (var op in Enumerable.Reverse(ops))
-                if (op.kind != OpKind.Remove) manager.RemoveFragment(op.fragment, false);
+                manager.RemoveFragment(op.fragment, false);
             foreach (var r in replaced) manager.AddFragment(r.fragment, r.container, r.tag);
         }
 
@@ -544,18 +489,12 @@ namespace Android.Support.V4.App
             return backStack.SelectMany(r => r.Kept).FirstOrDefault(f => f.TagName == tag && f.Manager == this);
         }
 
-        public Fragment FindFragmentById(int id)
-        {
-            for (int i = added.Count - 1; i >= 0; i--) if (added[i].ContainerId == id) return added[i];
-            return null;
-        }
-
         internal void Enqueue(Action action)
         {
             pending.Add(action);
             if (scheduled) return;
             scheduled = true;
-            AndroidHost.Require().Post(() => ExecutePendingTransactions(), 0);
+            (Activity?.Host ?? AndroidHost.Require()).Post(() => ExecutePendingTransactions(), 0);
         }
 
         public bool ExecutePendingTransactions()
@@ -638,7 +577,7 @@ namespace Android.Support.V4.App
             if (f.Added) target = Math.Min(target, HostState);
             const int C = FragmentStates.Created, AC = FragmentStates.ActivityCreated, S = FragmentStates.Started, R = FragmentStates.Resumed;
 
-            if (f.State < C && target >= C) { f.OnAttach(Activity); f.OnCreate(null); f.State = C; }
+            if (f.State < C && target >= C) f.State = C;
             if (f.State < AC && target >= AC)
             {
                 if (!CreateView(f)) return;
@@ -661,8 +600,6 @@ namespace Android.Support.V4.App
             if (f.State > FragmentStates.Initializing && target < C)
             {
                 f.ChildIfAny?.DispatchState(FragmentStates.Initializing);
-                f.OnDestroy();
-                f.OnDetach();
                 f.State = FragmentStates.Initializing;
                 f.Manager = null;
             }
@@ -686,9 +623,7 @@ namespace Android.Support.V4.App
             if (view != null)
             {
                 container?.AddView(view);
-                f.OnViewCreated(view, null);
             }
-            f.OnActivityCreated(null);
             return true;
         }
     }

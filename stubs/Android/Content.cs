@@ -1,5 +1,5 @@
-// Stand-in for Android (Mono.Android / Support library): Android.Content, Android.OS, Android.Net, Android.Util and
-// small service namespaces, used to run the app on this machine. State lives in the running AndroidHost.
+// Stand-in for Android (Mono.Android / Support library) used to run the app on this machine: Android.Content, OS, Net, Util and small services.
+// State lives in the running AndroidHost.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,7 +30,9 @@ namespace Android.Content
         protected Context() { }
         protected Context(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
-        internal static AndroidHost Host => AndroidHost.Require();
+        /// <summary>The host that was running when this context was made (an app outliving its host cannot reach a newer one).</summary>
+        internal readonly AndroidHost OwnerHost = AndroidHost.Current;
+        internal AndroidHost Host => OwnerHost ?? AndroidHost.Require();
 
         public virtual Res.Resources Resources => Host.Resources;
         public virtual string PackageName => Host.Manifest.Package;
@@ -38,7 +40,6 @@ namespace Android.Content
         public virtual PM.PackageManager PackageManager => Host.PackageManager;
         public virtual Res.AssetManager Assets => Host.Assets;
         public virtual Java.IO.File FilesDir => Host.Dir("files");
-        public virtual Java.IO.File CacheDir => Host.Dir("cache");
 
         public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => Host.GetPreferences(name);
 
@@ -49,7 +50,6 @@ namespace Android.Content
             return new FileStream(path, mode.HasFlag(FileCreationMode.Append) ? FileMode.Append : FileMode.Create, FileAccess.Write);
         }
 
-        public virtual Stream OpenFileInput(string name) => new FileStream(Path.Combine(FilesDir.Path, name), FileMode.Open, FileAccess.Read);
 
         public virtual Java.Lang.Object GetSystemService(string name)
         {
@@ -111,30 +111,23 @@ namespace Android.Content
     public partial class Intent : Java.Lang.Object, OS.IParcelable
     {
         public const string ActionMain = "android.intent.action.MAIN";
-        public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
-        public const string ExtraText = "android.intent.extra.TEXT";
         public const string ExtraStream = "android.intent.extra.STREAM";
 
         readonly List<string> categories = new List<string>();
 
         public Intent() { }
         public Intent(string action) { Action = action; }
-        public Intent(string action, Net.Uri uri) { Action = action; Data = uri; }
-        public Intent(Context packageContext, Type type) { Component = type.FullName; }
 
         public string Action { get; set; }
-        public Net.Uri Data { get; set; }
         public string Type { get; private set; }
-        public string Component { get; }
         public ActivityFlags Flags { get; set; }
         public OS.Bundle Extras { get; } = new OS.Bundle();
         public ICollection<string> Categories => categories;
 
-        public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetType(string type) { Type = type; return this; }
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
@@ -154,9 +147,8 @@ namespace Android.Content
 
         public override string ToString()
         {
-            var parts = new List<string> { Action ?? Component ?? "(no action)" };
+            var parts = new List<string> { Action ?? "(no action)" };
             if (Type != null) parts.Add("type=" + Type);
-            if (Data != null) parts.Add("data=" + Data);
             if (Flags != 0) parts.Add("flags=" + Flags);
             foreach (var kv in Extras.Items) parts.Add(kv.Key + "=" + OS.Bundle.Show(kv.Value));
             return string.Join(" ", parts);
@@ -165,13 +157,9 @@ namespace Android.Content
 
     public partial interface ISharedPreferences : Android.Runtime.IJavaObject
     {
-        bool Contains(string key);
         bool GetBoolean(string key, bool defValue);
         int GetInt(string key, int defValue);
-        long GetLong(string key, long defValue);
-        float GetFloat(string key, float defValue);
         string GetString(string key, string defValue);
-        IDictionary<string, object> All { get; }
         ISharedPreferencesEditor Edit();
     }
 
@@ -179,11 +167,8 @@ namespace Android.Content
     {
         ISharedPreferencesEditor PutBoolean(string key, bool value);
         ISharedPreferencesEditor PutInt(string key, int value);
-        ISharedPreferencesEditor PutLong(string key, long value);
-        ISharedPreferencesEditor PutFloat(string key, float value);
         ISharedPreferencesEditor PutString(string key, string value);
         ISharedPreferencesEditor Remove(string key);
-        ISharedPreferencesEditor Clear();
         bool Commit();
         void Apply();
     }
@@ -215,13 +200,9 @@ namespace Android.Content
         }
 
         T Get<T>(string key, T def) { lock (gate) return map.TryGetValue(key, out var v) && v is T t ? t : def; }
-        public bool Contains(string key) { lock (gate) return map.ContainsKey(key); }
         public bool GetBoolean(string key, bool defValue) => Get(key, defValue);
         public int GetInt(string key, int defValue) => Get(key, defValue);
-        public long GetLong(string key, long defValue) => Get(key, defValue);
-        public float GetFloat(string key, float defValue) => Get(key, defValue);
         public string GetString(string key, string defValue) => Get(key, defValue);
-        public IDictionary<string, object> All { get { lock (gate) return new Dictionary<string, object>(map); } }
         public ISharedPreferencesEditor Edit() => new Editor(this);
 
         void Write(Dictionary<string, object> changes, HashSet<string> removed, bool clear)
@@ -258,15 +239,12 @@ namespace Android.Content
             ISharedPreferencesEditor Put(string key, object value) { lock (changes) changes[key] = value; return this; }
             public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value);
             public ISharedPreferencesEditor PutInt(string key, int value) => Put(key, value);
-            public ISharedPreferencesEditor PutLong(string key, long value) => Put(key, value);
-            public ISharedPreferencesEditor PutFloat(string key, float value) => Put(key, value);
             public ISharedPreferencesEditor PutString(string key, string value)
             {
                 if (value == null) { lock (changes) removed.Add(key); return this; }
                 return Put(key, value);
             }
             public ISharedPreferencesEditor Remove(string key) { lock (changes) removed.Add(key); return this; }
-            public ISharedPreferencesEditor Clear() { clear = true; return this; }
             public bool Commit()
             {
                 lock (changes) { prefs.Write(changes, removed, clear); changes.Clear(); removed.Clear(); clear = false; }
@@ -300,7 +278,6 @@ namespace Android.Content.PM
         public string PackageName { get; internal set; }
         public string VersionName { get; internal set; }
         public int VersionCode { get; internal set; }
-        public long LongVersionCode => VersionCode;
     }
 
     public partial class PackageManager : Java.Lang.Object
@@ -334,7 +311,6 @@ namespace Android.Content.Res
         public Configuration(Configuration o)
         {
             Orientation = o.Orientation; ScreenLayout = o.ScreenLayout; ScreenWidthDp = o.ScreenWidthDp;
-            ScreenHeightDp = o.ScreenHeightDp; SmallestScreenWidthDp = o.SmallestScreenWidthDp; DensityDpi = o.DensityDpi; FontScale = o.FontScale;
         }
         public Orientation Orientation { get; set; }
         public ScreenLayout ScreenLayout { get; set; }
@@ -342,19 +318,12 @@ namespace Android.Content.Res
         public int ScreenHeightDp { get; set; }
         public int SmallestScreenWidthDp { get; set; }
         public int DensityDpi { get; set; }
-        public float FontScale { get; set; } = 1f;
-        public bool IsLayoutSizeAtLeast(ScreenLayout size) => (ScreenLayout & ScreenLayout.SizeMask) >= size;
     }
 
     public partial class AssetManager : Java.Lang.Object
     {
         internal AssetManager() { }
         public Stream Open(string fileName) => File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Assets", fileName));
-        public string[] List(string path)
-        {
-            string dir = Path.Combine(AppContext.BaseDirectory, "Assets", path);
-            return Directory.Exists(dir) ? Directory.GetFileSystemEntries(dir).Select(Path.GetFileName).ToArray() : new string[0];
-        }
     }
 
     public partial class Resources : Java.Lang.Object
@@ -384,13 +353,6 @@ namespace Android.Content.Res
         public string GetResourceEntryName(int resid) =>
             host.Table.AnyName(resid)?.name ?? throw new NotFoundException("Unable to find resource ID #0x" + resid.ToString("x"));
 
-        public string GetResourceName(int resid)
-        {
-            var n = host.Table.AnyName(resid) ?? throw new NotFoundException("Unable to find resource ID #0x" + resid.ToString("x"));
-            return host.Manifest.Package + ":" + n.kind + "/" + n.name;
-        }
-
-        public string GetResourceTypeName(int resid) => host.Table.AnyName(resid)?.kind ?? throw new NotFoundException("#0x" + resid.ToString("x"));
 
         /// <summary>0 when there is no such resource.</summary>
         public int GetIdentifier(string name, string defType, string defPackage) => host.Table.Get(defType, name) ?? 0;
@@ -413,19 +375,11 @@ namespace Android.OS
         internal void Put(string key, object value) => map[key] = value;
         T Get<T>(string key, T def) => map.TryGetValue(key, out var v) && v is T t ? t : def;
 
-        public int Size() => map.Count;
-        public bool IsEmpty => map.Count == 0;
-        public ICollection<string> KeySet() => map.Keys;
         public bool ContainsKey(string key) => map.ContainsKey(key);
-        public void Remove(string key) => map.Remove(key);
-        public void Clear() => map.Clear();
 
         public void PutString(string key, string value) => map[key] = value;
         public void PutInt(string key, int value) => map[key] = value;
         public void PutBoolean(string key, bool value) => map[key] = value;
-        public void PutStringArray(string key, string[] value) => map[key] = value;
-        public void PutParcelable(string key, IParcelable value) => map[key] = value;
-        public void PutBundle(string key, Bundle value) => map[key] = value;
 
         public string GetString(string key) => Get<string>(key, null);
         public string GetString(string key, string defaultValue) => map.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
@@ -435,26 +389,18 @@ namespace Android.OS
         public bool GetBoolean(string key, bool defaultValue) => Get(key, defaultValue);
         public string[] GetStringArray(string key) => Get<string[]>(key, null);
         public Java.Lang.Object GetParcelable(string key) => Get<IParcelable>(key, null) as Java.Lang.Object;
-        public Bundle GetBundle(string key) => Get<Bundle>(key, null);
 
         internal static string Show(object v) => v is string[] a ? "[" + string.Join(", ", a) + "]" : v?.ToString() ?? "null";
         public override string ToString() => "Bundle[{" + string.Join(", ", map.Select(kv => kv.Key + "=" + Show(kv.Value))) + "}]";
     }
 
-    public sealed partial class Looper : Java.Lang.Object
-    {
-        Looper() { }
-        public static Looper MainLooper { get; } = new Looper();
-        public static Looper MyLooper() => AndroidHost.Current?.IsUiThread == true ? MainLooper : null;
-    }
-
     /// <summary>Posts onto the UI thread's queue (the only looper here).</summary>
     public partial class Handler : Java.Lang.Object
     {
+        readonly AndroidHost host = AndroidHost.Require();
         public Handler() { }
-        public Handler(Looper looper) { }
-        public bool Post(Action action) { AndroidHost.Require().Post(action, 0); return true; }
-        public bool PostDelayed(Action action, long delayMillis) { AndroidHost.Require().Post(action, delayMillis); return true; }
+        public bool Post(Action action) { host.Post(action, 0); return true; }
+        public bool PostDelayed(Action action, long delayMillis) { host.Post(action, delayMillis); return true; }
     }
 
     public partial class Environment : Java.Lang.Object
@@ -466,23 +412,11 @@ namespace Android.OS
         public static Java.IO.File GetExternalStoragePublicDirectory(string type)
         {
             var f = new Java.IO.File(ExternalStorageDirectory, type);
-            f.Mkdirs();
+            Directory.CreateDirectory(f.Path);
             return f;
         }
     }
 
-    public partial class Build : Java.Lang.Object
-    {
-        public partial class VERSION : Java.Lang.Object
-        {
-            public static BuildVersionCodes SdkInt => BuildVersionCodes.P;
-            public static string Release => "9";
-        }
-        public static string Model => AndroidHost.Current?.Tablet == true ? "Android Tablet" : "Android Phone";
-        public static string Manufacturer => "Stand-in";
-    }
-
-    public enum BuildVersionCodes { Lollipop = 21, M = 23, N = 24, O = 26, P = 28 }
 }
 
 namespace Android.Net
@@ -492,12 +426,8 @@ namespace Android.Net
         readonly string text;
         Uri(string text) { this.text = text; }
         public static Uri Parse(string uriString) => new Uri(uriString);
-        public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
         /// <summary>The file behind a content:// or file:// uri (stand-in: kept for inspection).</summary>
         internal string FilePath { get; set; }
-        public string Scheme => text.Contains(':') ? text.Substring(0, text.IndexOf(':')) : null;
-        public string Path => new System.Uri(text).AbsolutePath;
-        public string Authority => new System.Uri(text).Authority;
         public override string ToString() => text;
         public override bool Equals(object obj) => obj is Uri u && u.text == text;
         public override int GetHashCode() => text.GetHashCode();
@@ -506,11 +436,6 @@ namespace Android.Net
 
 namespace Android.Support.V4.Content
 {
-    public partial class ContextCompat : Java.Lang.Object
-    {
-        public static Drawable GetDrawable(Android.Content.Context context, int id) => context.GetDrawable(id);
-    }
-
     public partial class FileProvider : Android.Content.ContentProvider
     {
         /// <summary>content://AUTHORITY/files/NAME for a file under FilesDir; the authority must be a provider in the manifest.</summary>
@@ -570,14 +495,6 @@ namespace Android.Util
     {
         public AndroidRuntimeException(string message) : base(message) { }
     }
-
-    public static partial class Log
-    {
-        public static int Debug(string tag, string msg) { AndroidHost.Current?.Log("D", tag, msg); return 0; }
-        public static int Info(string tag, string msg) { AndroidHost.Current?.Log("I", tag, msg); return 0; }
-        public static int Warn(string tag, string msg) { AndroidHost.Current?.Log("W", tag, msg); return 0; }
-        public static int Error(string tag, string msg) { AndroidHost.Current?.Log("E", tag, msg); return 0; }
-    }
 }
 
 namespace Android.Bluetooth
@@ -618,7 +535,6 @@ namespace Android.Locations
         public const string GpsProvider = "gps";
         public const string NetworkProvider = "network";
         internal LocationManager() { }
-        public bool IsLocationEnabled => AndroidHost.Require().LocationEnabled;
         public bool IsProviderEnabled(string provider) => AndroidHost.Require().LocationEnabled;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Android (Mono.Android): Android.Graphics, drawables and shapes, used to run the app on this machine.
+// Stand-in for Android (Mono.Android) used to run the app on this machine: Android.Graphics, drawables and shapes.
 // Canvas paints no pixels: it records each call (in absolute coordinates) into Ops.
 using System;
 using System.Collections.Generic;
@@ -25,7 +25,6 @@ namespace Android.Graphics
         public int ToArgb() => unchecked((int)argb);
 
         public static Color Rgb(int red, int green, int blue) => new Color(red, green, blue);
-        public static Color Argb(int alpha, int red, int green, int blue) => new Color(red, green, blue, alpha);
 
         public static Color ParseColor(string colorString)
         {
@@ -41,15 +40,11 @@ namespace Android.Graphics
         public static Color Gray => new Color(128, 128, 128);
         public static Color DarkGray => new Color(169, 169, 169);
         public static Color DimGray => new Color(105, 105, 105);
-        public static Color LightGray => new Color(211, 211, 211);
         public static Color Red => new Color(255, 0, 0);
         public static Color Green => new Color(0, 128, 0);
         public static Color Blue => new Color(0, 0, 255);
         public static Color Magenta => new Color(255, 0, 255);
         public static Color Aqua => new Color(0, 255, 255);
-        public static Color Cyan => new Color(0, 255, 255);
-        public static Color Yellow => new Color(255, 255, 0);
-        public static Color Orange => new Color(255, 165, 0);
 
         public bool Equals(Color other) => argb == other.argb;
         public override bool Equals(object obj) => obj is Color c && Equals(c);
@@ -72,13 +67,9 @@ namespace Android.Graphics
         public bool IsEmpty => Left >= Right || Top >= Bottom;
         public int CenterX() => (Left + Right) >> 1;
         public int CenterY() => (Top + Bottom) >> 1;
-        public float ExactCenterX() => (Left + Right) * 0.5f;
-        public float ExactCenterY() => (Top + Bottom) * 0.5f;
         public void Set(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
         public void Set(Rect src) => Set(src.Left, src.Top, src.Right, src.Bottom);
         public void SetEmpty() => Set(0, 0, 0, 0);
-        public bool Contains(int x, int y) => Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
-        public void Offset(int dx, int dy) { Left += dx; Right += dx; Top += dy; Bottom += dy; }
 
         public bool Intersect(Rect r)
         {
@@ -113,27 +104,22 @@ namespace Android.Graphics
         Style style = Style.Fill;
 
         public Paint() { }
-        public Paint(PaintFlags flags) { Flags = flags; }
         public Paint(Paint src)
         {
             Color = src.Color; StrokeWidth = src.StrokeWidth; style = src.style; Flags = src.Flags; TextSize = src.TextSize; Typeface = src.Typeface;
         }
 
         public Color Color { get; set; } = Color.Black;
-        public int Alpha { get => Color.A; set { var c = Color; c.A = (byte)value; Color = c; } }
         public float StrokeWidth { get; set; }
         public PaintFlags Flags { get; set; }
-        public bool AntiAlias { get => Flags.HasFlag(PaintFlags.AntiAlias); set => Flags = value ? Flags | PaintFlags.AntiAlias : Flags & ~PaintFlags.AntiAlias; }
         public float TextSize { get; set; } = 12f;
         public Typeface Typeface { get; set; }
 
         public void SetStyle(Style value) { style = value; }
-        public Style GetStyle() => style;
         public Typeface SetTypeface(Typeface typeface) { Typeface = typeface; return typeface; }
 
         /// <summary>Text width estimate: 0.55 em per character (no fonts here).</summary>
         public float Ascent() => -0.8f * TextSize;
-        public float Descent() => 0.2f * TextSize;
 
         public float MeasureText(string text) => string.IsNullOrEmpty(text) ? 0f : text.Length * TextSize * 0.55f;
     }
@@ -151,20 +137,17 @@ namespace Android.Graphics
             public override string ToString() => name;
         }
 
-        readonly Config config;
-        Bitmap(int width, int height, Config config) { Width = width; Height = height; this.config = config; }
+        Bitmap(int width, int height) { Width = width; Height = height; }
 
         public static Bitmap CreateBitmap(int width, int height, Config config)
         {
             if (width <= 0 || height <= 0) throw new Java.Lang.IllegalArgumentException("width and height must be > 0");
-            return new Bitmap(width, height, config);
+            return new Bitmap(width, height);
         }
 
         public int Width { get; }
         public int Height { get; }
-        public Config GetConfig() => config;
-        public bool IsRecycled { get; private set; }
-        public void Recycle() { IsRecycled = true; }
+        internal bool IsRecycled { get; private set; }
         protected override void Dispose(bool disposing) { IsRecycled = true; base.Dispose(disposing); }
         /// <summary>What was drawn into this bitmap (stand-in: no pixels).</summary>
         public IList<Canvas.Op> Ops { get; } = new List<Canvas.Op>();
@@ -178,20 +161,14 @@ namespace Android.Graphics
 
         internal string FamilyName { get; }
         public TypefaceStyle Style { get; }
-        public bool IsBold => (Style & TypefaceStyle.Bold) != 0;
-        public bool IsItalic => (Style & TypefaceStyle.Italic) != 0;
 
         public static readonly Typeface Default = new Typeface("sans-serif", TypefaceStyle.Normal);
         public static readonly Typeface DefaultBold = new Typeface("sans-serif", TypefaceStyle.Bold);
-        public static readonly Typeface SansSerif = new Typeface("sans-serif", TypefaceStyle.Normal);
-        public static readonly Typeface Serif = new Typeface("serif", TypefaceStyle.Normal);
-        public static readonly Typeface Monospace = new Typeface("monospace", TypefaceStyle.Normal);
 
         public static Typeface Create(string familyName, TypefaceStyle style) => new Typeface(familyName ?? "sans-serif", style);
         public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.FamilyName ?? "sans-serif", style);
         /// <summary>No font rendering here: the asset is not read, the face only keeps its name.</summary>
         public static Typeface CreateFromAsset(Android.Content.Res.AssetManager mgr, string path) => new Typeface(path, TypefaceStyle.Normal);
-        public static Typeface CreateFromFile(string path) => new Typeface(path, TypefaceStyle.Normal);
         public override string ToString() => FamilyName + (Style == TypefaceStyle.Normal ? "" : " " + Style);
     }
 
@@ -243,7 +220,6 @@ namespace Android.Graphics
         public IReadOnlyList<Op> Ops => ops;
 
         public Rect ClipBounds => new Rect(clip.Left - (int)dx, clip.Top - (int)dy, clip.Right - (int)dx, clip.Bottom - (int)dy);
-        public bool GetClipBounds(Rect bounds) { bounds.Set(ClipBounds); return !bounds.IsEmpty; }
 
         public int Save() { saved.Push((dx, dy, new Rect(clip))); return saved.Count; }
         public void Restore() { if (saved.Count > 0) { (dx, dy, clip) = saved.Pop(); } }
@@ -265,8 +241,6 @@ namespace Android.Graphics
         public void DrawColor(Color color) => Add("DrawColor", clip.Left - dx, clip.Top - dy, clip.Right - dx, clip.Bottom - dy, color);
         public void DrawRect(Rect r, Paint paint) => Add("DrawRect", r.Left, r.Top, r.Right, r.Bottom, paint.Color);
         public void DrawRect(float left, float top, float right, float bottom, Paint paint) => Add("DrawRect", left, top, right, bottom, paint.Color);
-        public void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint) => Add("DrawLine", startX, startY, stopX, stopY, paint.Color);
-        public void DrawCircle(float cx, float cy, float radius, Paint paint) => Add("DrawCircle", cx - radius, cy - radius, cx + radius, cy + radius, paint.Color);
         public void DrawText(string text, float x, float y, Paint paint) => Add("DrawText", x, y - paint.TextSize, x + paint.MeasureText(text), y, paint.Color, text);
 
         public void DrawArc(float left, float top, float right, float bottom, float startAngle, float sweepAngle, bool useCenter, Paint paint) =>
@@ -301,15 +275,7 @@ namespace Android.Graphics.Drawables
 
         public Rect Bounds { get; set; } = new Rect();
         public void SetBounds(int left, int top, int right, int bottom) => Bounds = new Rect(left, top, right, bottom);
-        public int Alpha { get; set; } = 255;
-        public virtual int IntrinsicWidth => -1;
-        public virtual int IntrinsicHeight => -1;
-        internal Color? FilterColor { get; private set; }
-        internal PorterDuff.Mode FilterMode { get; private set; }
 
-        public virtual Drawable Mutate() => this;
-        public void SetColorFilter(Color color, PorterDuff.Mode mode) { FilterColor = color; FilterMode = mode; }
-        public void ClearColorFilter() { FilterColor = null; FilterMode = null; }
         public virtual void Draw(Canvas canvas) { }
     }
 
@@ -317,7 +283,6 @@ namespace Android.Graphics.Drawables
     internal sealed class ResourceDrawable : Drawable
     {
         public ResourceDrawable(int id) { ResourceId = id; }
-        public override Drawable Mutate() => this;
         public override void Draw(Canvas canvas)
         {
             canvas.DrawBitmap(DrawBitmapStub, new Rect(0, 0, 1, 1), Bounds, null);
@@ -354,8 +319,6 @@ namespace Android.Graphics.Drawables
             for (int i = 0; i < insets.Length; i++) insets[i] = new Rect();
         }
 
-        public int NumberOfLayers => layers.Length;
-        public Drawable GetDrawable(int index) => layers[index];
         public void SetLayerInset(int index, int l, int t, int r, int b) => insets[index].Set(l, t, r, b);
 
         public override void Draw(Canvas canvas)

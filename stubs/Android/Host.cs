@@ -1,6 +1,6 @@
-// Stand-in for Android itself: the host that runs the app on this machine. It reads the app's AndroidManifest.xml and
-// resources, owns the UI thread (a message queue with a SynchronizationContext), starts the Application class and the
-// launcher activity like Android does, and delivers the user's touches, typing and keys.
+// Stand-in for Android (Mono.Android) used to run the app on this machine: the host (manifest, UI thread, lifecycle, windows, input).
+// It owns the UI thread (a message queue with a SynchronizationContext), starts the Application class and the launcher
+// activity like Android does, and delivers the user's touches, typing and keys.
 using System;
 using System.Collections.Generic;
 using Stopwatch = System.Diagnostics.Stopwatch;
@@ -247,7 +247,23 @@ namespace Android.Host
             return dirs.Select(d => Path.Combine(Table.ResourceDir, d, name + ".xml")).FirstOrDefault(File.Exists);
         }
 
-        internal void RecordIntent(Intent intent) { lock (intents) intents.Add(intent); }
+        /// <summary>Another app's activity comes to the front: it is recorded, and ours is paused and stopped (Back or Resume brings it back).</summary>
+        internal void RecordIntent(Intent intent)
+        {
+            lock (intents) intents.Add(intent);
+            Post(() =>
+            {
+                var a = Activity;
+                if (a == null || stopped || a.IsFinishing) return;
+                a.PerformPause();
+                a.PerformSaveInstanceState(new Bundle());
+                a.PerformStop();
+                stopped = true;
+                inFront = intent;
+            }, 0);
+        }
+
+        Intent inFront;
 
         internal void ShowToast(string text, ToastLength length)
         {
@@ -438,6 +454,7 @@ namespace Android.Host
                 var a = RequireActivity();
                 if (!stopped) throw new InvalidOperationException("The activity is not paused.");
                 stopped = false;
+                inFront = null;
                 a.PerformRestart();
                 a.PerformStart();
                 a.PerformResume();
@@ -498,7 +515,8 @@ namespace Android.Host
             if (Activity?.Window is Window w && w.IsAttached) yield return w;
         }
 
-        static bool Shown(View v) => v.Visibility == ViewStates.Visible && !(v.HasBeenLaidOut && v.Width == 0 && v.Height == 0);
+        /// <summary>Visible and given an area by the last layout (a view never laid out has none).</summary>
+        static bool Shown(View v) => v.Visibility == ViewStates.Visible && v.Width > 0 && v.Height > 0;
 
         static IEnumerable<View> VisibleTree(View v)
         {
@@ -536,7 +554,7 @@ namespace Android.Host
                 }
                 if (Activity != null)
                 {
-                    sb.AppendLine("activity " + Activity.GetType().Name + (Activity.IsDestroyed ? " (finished)" : stopped ? " (paused)" : ""));
+                    sb.AppendLine("activity " + Activity.GetType().Name + (Activity.IsDestroyed ? " (finished)" : inFront != null ? " (paused, behind " + (inFront.Action ?? "another activity") + ")" : stopped ? " (paused)" : ""));
                     if (!Activity.IsDestroyed)
                         foreach (var c in Activity.Window.Decor.Children)
                         {
@@ -567,8 +585,8 @@ namespace Android.Host
                 if (t.Text.Length > 0) parts.Add(Quote(t.Text));
                 else if (!string.IsNullOrEmpty(t.Hint)) parts.Add("hint=" + Quote(t.Hint));
             }
-            if (v is Spinner s && s.SelectedItemPosition >= 0)
-                parts.Add(Quote(s.ItemTexts()[s.SelectedItemPosition]) + $" [{s.SelectedItemPosition + 1}/{s.Count}]");
+            if (v is Spinner s && s.SelectedItemPosition >= 0 && s.ItemTexts() is IList<string> rows && s.SelectedItemPosition < rows.Count)
+                parts.Add(Quote(rows[s.SelectedItemPosition] ?? "") + $" [{s.SelectedItemPosition + 1}/{rows.Count}]");
             if (v is ImageView iv && iv.Drawable != null) parts.Add("[" + DrawableName(iv.Drawable) + "]");
             if (v.Background != null && v.Background.ResourceId != 0) parts.Add("bg=" + DrawableName(v.Background));
             if (v is Button && v.Background is ColorDrawable cd) parts.Add("bg=" + ColorName(cd.Color));
@@ -625,6 +643,7 @@ namespace Android.Host
             var top = WindowsTopFirst().FirstOrDefault();
             if (v.AttachedWindow != top)
                 throw new InvalidOperationException("\"" + Describe(v) + "\" is behind the dialog " + (top?.Title ?? "") + "; touches go to the dialog.");
+            BringIntoView(v);
             return v;
         }
 
@@ -651,6 +670,7 @@ namespace Android.Host
             {
                 int index = s.ItemTexts().IndexOf(text);
                 if (index < 0 || !s.Enabled) continue;
+                BringIntoView(s);
                 var (x, y) = Centre(s);
                 Gesture(s, new[] { (MotionEventActions.Down, x, y), (MotionEventActions.Up, x, y) });
                 s.SetSelection(index);
@@ -674,13 +694,19 @@ namespace Android.Host
             Settle();
         }
 
-        /// <summary>A vertical swipe of 400 px starting at the view's centre (up: the finger moves up).</summary>
+        /// <summary>A vertical swipe of 400 px starting at the view's centre (up: the finger moves up); when the centre
+        /// falls in a gap that nothing in the view takes touches in, the finger lands on the first part of it that does.</summary>
         public void Swipe(string idOrText, bool up)
         {
             Run(() =>
             {
                 var v = FindForInput(idOrText);
                 var (x, y) = Centre(v);
+                bool Takes(View c) => c.Clickable || c.HasClickHandler || c.HasTouchHandler || c is AdapterView
+                    || c.GetType().GetMethod(nameof(View.OnTouchEvent)).DeclaringType != typeof(View);
+                bool Under(View c) { var (ox, oy) = Origin(c); return x >= ox && y >= oy && x < ox + c.Width && y < oy + c.Height; }
+                if (!VisibleTree(v).Any(c => Takes(c) && Under(c)) && VisibleTree(v).FirstOrDefault(Takes) is View part)
+                    (x, y) = Centre(part);
                 float dy = up ? -400 : 400;
                 var events = new List<(MotionEventActions, float, float)> { (MotionEventActions.Down, x, y) };
                 for (int i = 1; i <= 4; i++) events.Add((MotionEventActions.Move, x, y + dy * i / 4));
@@ -739,18 +765,13 @@ namespace Android.Host
         EditText FieldFor(string key) =>
             ControlFor(key, v => v is EditText) as EditText ?? throw new InvalidOperationException("\"" + key + "\" is not a text field.");
 
-        static bool Reacts(View v)
-        {
-            for (View x = v; x != null; x = x.Parent as View)
-                if (x.Clickable || x.HasClickHandler || x is AdapterView) return true;
-            return false;
-        }
-
-        /// <summary>The back key: views before the IME, then the IME (hides the keyboard), then the focused view, then the dialog (cancel) or the activity (OnBackPressed).</summary>
+        /// <summary>The back key (returns from another app's activity started by the app): views before the IME, then the IME (hides the keyboard), then the focused view, then the dialog (cancel) or the activity (OnBackPressed).</summary>
         public void Back()
         {
+            if (Run(() => inFront != null)) { Resume(); return; }
             Run(() =>
             {
+                if (stopped) throw new InvalidOperationException("The app is in the background (use resume).");
                 var w = WindowsTopFirst().FirstOrDefault() ?? throw new InvalidOperationException("No window is showing.");
                 bool Deliver(KeyEvent e)
                 {
@@ -782,15 +803,26 @@ namespace Android.Host
             return (loc[0], loc[1]);
         }
 
-        /// <summary>Window-coordinate events: each goes down the path through OnInterceptTouchEvent; the first view
-        /// (from the target up) whose DispatchTouchEvent takes the Down gets the rest, unless an ancestor intercepts.</summary>
+        /// <summary>Window-coordinate events, dispatched as Android does: the Down goes from the window's root to the
+        /// topmost child under the finger (each group may intercept first), and the view that takes it gets the rest of
+        /// the gesture, unless a group above it intercepts a later event (the view then gets Cancel).</summary>
+        /// <summary>Scrolls each ScrollView around the view so that its centre is on screen, as a user would before touching it.</summary>
+        static void BringIntoView(View target)
+        {
+            for (View v = target.Parent as View; v != null; v = v.Parent as View)
+            {
+                if (!(v is ScrollView sv)) continue;
+                int centre = Origin(target).y + target.Height / 2 - Origin(sv).y;
+                if (centre < 0 || centre >= sv.Height) sv.ScrollTo(0, sv.ScrollY + centre - sv.Height / 2);
+            }
+        }
+
         void Gesture(View target, IEnumerable<(MotionEventActions action, float x, float y)> events)
         {
-            var path = new List<View>();
-            for (View v = target; v != null; v = v.Parent as View) path.Insert(0, v);
+            var root = target.RootView;
             long downTime = System.Environment.TickCount64;
+            var descent = new List<ViewGroup>();
             View handler = null;
-            bool intercepted = false;
 
             MotionEvent At(View v, MotionEventActions action, float x, float y)
             {
@@ -800,30 +832,60 @@ namespace Android.Host
                 return e;
             }
 
-            foreach (var (action, x, y) in events)
+            View Down(View v, float x, float y)
             {
-                if (action == MotionEventActions.Down) foreach (var g in path.OfType<ViewGroup>()) g.DisallowIntercept = false;
-                if (!intercepted)
+                if (v is ViewGroup g)
                 {
-                    foreach (var g in path.OfType<ViewGroup>())
+                    descent.Add(g);
+                    if (g.OnInterceptTouchEvent(At(g, MotionEventActions.Down, x, y)))
+                        return g.DispatchTouchEvent(At(g, MotionEventActions.Down, x, y)) ? g : null;
+                    int mark = descent.Count;
+                    for (int i = g.ChildCount - 1; i >= 0; i--)
                     {
-                        if (g == handler || g.DisallowIntercept) continue;
-                        if (!g.OnInterceptTouchEvent(At(g, action, x, y))) continue;
-                        intercepted = true;
-                        if (handler != null && handler != g) handler.DispatchTouchEvent(At(handler, MotionEventActions.Cancel, x, y));
-                        handler = g;
-                        if (action == MotionEventActions.Down) g.DispatchTouchEvent(At(g, action, x, y));
-                        goto next;
+                        var c = g.GetChildAt(i);
+                        var (cx, cy) = Origin(c);
+                        if (c.Visibility != ViewStates.Visible || x < cx || y < cy || x >= cx + c.Width || y >= cy + c.Height) continue;
+                        var taken = Down(c, x, y);
+                        if (taken != null) return taken;
+                        descent.RemoveRange(mark, descent.Count - mark);
                     }
                 }
-                if (handler == null && action == MotionEventActions.Down)
-                {
-                    for (int i = path.Count - 1; i >= 0; i--)
-                        if (path[i].DispatchTouchEvent(At(path[i], action, x, y))) { handler = path[i]; break; }
-                }
-                else handler?.DispatchTouchEvent(At(handler, action, x, y));
-                next:;
+                return v.DispatchTouchEvent(At(v, MotionEventActions.Down, x, y)) ? v : null;
             }
+
+            foreach (var (action, x, y) in events)
+            {
+                if (action == MotionEventActions.Down)
+                {
+                    descent.Clear();
+                    handler = Down(root, x, y);
+                    continue;
+                }
+                bool intercepted = false;
+                foreach (var g in descent)
+                {
+                    if (g == handler) break;
+                    if (!g.OnInterceptTouchEvent(At(g, action, x, y))) continue;
+                    handler?.DispatchTouchEvent(At(handler, MotionEventActions.Cancel, x, y));
+                    handler = g;
+                    descent.RemoveRange(descent.IndexOf(g), descent.Count - descent.IndexOf(g));
+                    intercepted = true;
+                    break;
+                }
+                if (!intercepted) handler?.DispatchTouchEvent(At(handler, action, x, y));
+            }
+        }
+
+        /// <summary>Would a tap at the view's centre reach something that reacts (a clickable view or a touch listener under the finger)?</summary>
+        bool Reacts(View v)
+        {
+            var (x, y) = Centre(v);
+            return VisibleTree(v.RootView).Any(c =>
+            {
+                if (!(c.Clickable || c.HasClickHandler || c.HasTouchHandler || c is AdapterView)) return false;
+                var (ox, oy) = Origin(c);
+                return x >= ox && y >= oy && x < ox + c.Width && y < oy + c.Height;
+            });
         }
     }
 }

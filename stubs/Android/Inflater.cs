@@ -1,5 +1,5 @@
-// Stand-in for Android (Mono.Android): resource ids (from the app's Resource class), attribute sets and the layout
-// inflater that builds views from the app's layout XML, used to run the app on this machine.
+// Stand-in for Android (Mono.Android) used to run the app on this machine: resource ids, attribute sets and the layout inflater.
+// Ids come from the app's Resource class; layouts are read from Resources/layout/*.xml.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -318,7 +318,6 @@ namespace Android.Host
                 if (a.A("textStyle") is string ts && ts.Contains("bold")) t.SetTypeface(Typeface.Default, TypefaceStyle.Bold);
             }
             if (v is CompoundButton cb && a.A("checked") is string ch) cb.Checked = ch == "true";
-            if (v is Switch sw) { sw.TextOn = Text(a.A("textOn")); sw.TextOff = Text(a.A("textOff")); }
             if (v is ImageView iv)
             {
                 if (a.A("src") is string src && Reference(src) is int srcId) iv.SetImageDrawable(new ResourceDrawable(srcId));
@@ -332,7 +331,6 @@ namespace Android.Host
                 if (Float(a.A("weightSum")) is float ws) ll.WeightSum = ws;
                 if (a.A("gravity") is string g) ll.SetGravity(Gravity(g));
             }
-            if (v is ProgressBar pbar && a.A("indeterminate") is string ind) pbar.Indeterminate = ind == "true";
         }
 
         /// <summary>layout_width/height/weight/margins for a child of parent.</summary>

@@ -15,12 +15,6 @@ namespace Android.Runtime
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.Property | AttributeTargets.Field)]
     public sealed partial class GeneratedEnumAttribute : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Constructor | AttributeTargets.Field)]
-    public sealed partial class RegisterAttribute : Attribute
-    {
-        public RegisterAttribute(string name) { Name = name; }
-        public string Name { get; }
-    }
 }
 
 namespace Java.Lang
@@ -46,7 +40,6 @@ namespace Java.Lang
 
         public static implicit operator Object(int value) => new Integer(value);
         public static implicit operator Object(string value) => value == null ? null : new String(value);
-        public static implicit operator Object(bool value) => new Boolean(value);
 
         public static explicit operator int(Object value)
         {
@@ -83,21 +76,10 @@ namespace Java.Lang
     {
         readonly int value;
         public Integer(int value) { this.value = value; }
-        public static Integer ValueOf(int value) => new Integer(value);
         public int IntValue() => value;
         public override string ToString() => value.ToString();
         public override bool Equals(object obj) => obj is Integer i && i.value == value;
         public override int GetHashCode() => value;
-    }
-
-    public sealed partial class Boolean : Object
-    {
-        readonly bool value;
-        public Boolean(bool value) { this.value = value; }
-        public bool BooleanValue() => value;
-        public override string ToString() => value ? "true" : "false";
-        public override bool Equals(object obj) => obj is Boolean b && b.value == value;
-        public override int GetHashCode() => value ? 1 : 0;
     }
 
     /// <summary>Holds a .NET value handed to Java (e.g. an adapter item).</summary>
@@ -113,7 +95,6 @@ namespace Java.Lang
     public sealed partial class Character : Object
     {
         public static bool IsLetterOrDigit(char ch) => char.IsLetterOrDigit(ch);
-        public static bool IsLetter(char ch) => char.IsLetter(ch);
         public static bool IsDigit(char ch) => char.IsDigit(ch);
         public static string ToString(char ch) => ch.ToString();
     }
@@ -160,24 +141,13 @@ namespace Java.IO
         public string Path => path;
         public string AbsolutePath => System.IO.Path.GetFullPath(path);
         public string Name => System.IO.Path.GetFileName(path);
-        public File ParentFile => System.IO.Path.GetDirectoryName(path) is string p ? new File(p) : null;
-        public bool IsDirectory => System.IO.Directory.Exists(path);
-        public bool IsFile => System.IO.File.Exists(path);
         public bool Exists() => System.IO.File.Exists(path) || System.IO.Directory.Exists(path);
-        public long Length() => System.IO.File.Exists(path) ? new System.IO.FileInfo(path).Length : 0;
 
         public bool Delete()
         {
             if (System.IO.File.Exists(path)) { System.IO.File.Delete(path); return true; }
             if (System.IO.Directory.Exists(path) && System.IO.Directory.GetFileSystemEntries(path).Length == 0) { System.IO.Directory.Delete(path); return true; }
             return false;
-        }
-
-        public bool Mkdirs()
-        {
-            if (System.IO.Directory.Exists(path)) return false;
-            System.IO.Directory.CreateDirectory(path);
-            return true;
         }
 
         public override string ToString() => path;

@@ -1,6 +1,5 @@
-// Stand-in for Android (Mono.Android / Support library): the layout containers (LinearLayout, TableLayout, TableRow,
-// FrameLayout, RelativeLayout, ScrollView, SwipeRefreshLayout), used to run the app on this machine. Measuring follows
-// Android's rules for sizes and weights; gravity and relative rules are not applied.
+// Stand-in for Android (Mono.Android / Support library) used to run the app on this machine: the layout containers.
+// Measuring follows Android's rules for sizes and weights; gravity and relative rules are not applied.
 using System;
 using System.Linq;
 using Android.Content;
@@ -151,10 +150,7 @@ namespace Android.Widget
         public TableLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         internal override void SetDefaults() { base.SetDefaults(); Orientation = Orientation.Vertical; }
 
-        public bool StretchAllColumns { get; set; }
-        public bool ShrinkAllColumns { get; set; }
         public void SetColumnStretchable(int columnIndex, bool isStretchable) { }
-        public void SetColumnShrinkable(int columnIndex, bool isShrinkable) { }
 
         protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
         internal override ViewGroup.LayoutParams NewLayoutParams(int width, int height) => new LayoutParams(width, height);
@@ -167,9 +163,6 @@ namespace Android.Widget
             public LayoutParams() : base(MatchParent, WrapContent) { }
             public LayoutParams(int width, int height) : base(width, height) { }
             public LayoutParams(int width, int height, float initWeight) : base(width, height, initWeight) { }
-            public LayoutParams(int column) : this() { Column = column; }
-            public int Column { get; set; } = -1;
-            public int Span { get; set; } = 1;
         }
 
         public TableRow(Context context) : base(context) { Orientation = Orientation.Horizontal; }
@@ -185,7 +178,6 @@ namespace Android.Widget
         public new partial class LayoutParams : MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
-            public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height) { Gravity = gravity; }
             public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
             public GravityFlags Gravity { get; set; } = (GravityFlags)(-1);
         }
@@ -230,7 +222,7 @@ namespace Android.Widget
                 int mh = (m?.LeftMargin ?? 0) + (m?.RightMargin ?? 0), mv = (m?.TopMargin ?? 0) + (m?.BottomMargin ?? 0);
                 int cw = lp.Width == ViewGroup.LayoutParams.MatchParent ? Math.Max(0, w - g.PaddingLeft - g.PaddingRight - mh) : c.MeasuredWidth;
                 int ch = lp.Height == ViewGroup.LayoutParams.MatchParent && !unboundedHeight ? Math.Max(0, h - g.PaddingTop - g.PaddingBottom - mv) : c.MeasuredHeight;
-                c.Measure(View.MeasureSpec.MakeMeasureSpec(cw, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(ch, MeasureSpecMode.Exactly));
+                c.Measure(View.MeasureSpec.MakeMeasureSpec(cw, MeasureSpecMode.Exactly), unboundedHeight ? hSpec : View.MeasureSpec.MakeMeasureSpec(ch, MeasureSpecMode.Exactly));
             }
             return (w, h);
         }
@@ -275,6 +267,33 @@ namespace Android.Widget
         public ScrollView(Context context) : base(context) { }
         public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) => FrameMeasure.Measure(this, widthMeasureSpec, heightMeasureSpec, true);
+
+        float downY;
+        int downScroll;
+
+        /// <summary>A vertical drag scrolls the content (the finger moving up shows what is below).</summary>
+        public override bool OnInterceptTouchEvent(MotionEvent ev)
+        {
+            if (ev.ActionMasked == MotionEventActions.Down) { downY = ev.GetY(); downScroll = ScrollY; }
+            return ev.ActionMasked == MotionEventActions.Move && Math.Abs(ev.GetY() - downY) > 20 && CanScroll(downY - ev.GetY());
+        }
+
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (ChildCount == 0) return false;
+            if (e.ActionMasked == MotionEventActions.Down) { downY = e.GetY(); downScroll = ScrollY; }
+            if (e.ActionMasked == MotionEventActions.Move) ScrollTo(0, downScroll + (int)(downY - e.GetY()));
+            return true;
+        }
+
+        bool CanScroll(float dy) => ChildCount > 0 && (dy > 0 ? ScrollY < GetChildAt(0).Height - Height : ScrollY > 0);
+
+        /// <summary>Scrolls the content, kept within its height.</summary>
+        public override void ScrollTo(int x, int y)
+        {
+            int max = ChildCount == 0 ? 0 : Math.Max(0, GetChildAt(0).Height - (Height - PaddingTop - PaddingBottom));
+            base.ScrollTo(0, Math.Max(0, Math.Min(y, max)));
+        }
     }
 }
 

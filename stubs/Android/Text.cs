@@ -1,5 +1,4 @@
-// Stand-in for Android (Mono.Android): Android.Text (input filters, input types) and the framework's R class, used to
-// run the app on this machine.
+// Stand-in for Android (Mono.Android) used to run the app on this machine: Android.Text (input filters, input types) and android.R.
 using System;
 using System.Collections.Generic;
 using Android.Runtime;
@@ -51,18 +50,6 @@ namespace Android.Text
     }
 
     public partial class TextPaint : Android.Graphics.Paint { }
-
-    public partial class TextChangedEventArgs : EventArgs
-    {
-        public TextChangedEventArgs(IEnumerable<char> text, int start, int beforeCount, int afterCount)
-        {
-            Text = text; Start = start; BeforeCount = beforeCount; AfterCount = afterCount;
-        }
-        public IEnumerable<char> Text { get; }
-        public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
-    }
 }
 
 namespace Android

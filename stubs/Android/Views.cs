@@ -1,5 +1,5 @@
-// Stand-in for Android (Mono.Android): Android.Views (View, ViewGroup, events, windows, input method), used to run the
-// app on this machine. Views form a real tree; the host measures, lays out and draws it on the UI thread.
+// Stand-in for Android (Mono.Android) used to run the app on this machine: Android.Views (views, events, windows, input method).
+// Views form a real tree; the host measures, lays out and draws it on the UI thread.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,8 +29,6 @@ namespace Android.Views
     [Flags]
     public enum WindowManagerFlags { KeepScreenOn = 0x80, Fullscreen = 0x400, Secure = 0x2000 }
 
-    [Flags]
-    public enum SoftInput { StateUnspecified = 0, StateHidden = 2, StateAlwaysHidden = 3, AdjustResize = 0x10, AdjustPan = 0x20 }
 
     public enum Keycode { Unknown = 0, Home = 3, Back = 4, Num0 = 7, Num1 = 8, DpadCenter = 23, Space = 62, Tab = 61, Enter = 66, Del = 67, Menu = 82, Escape = 111 }
     public enum KeyEventActions { Down = 0, Up = 1, Multiple = 2 }
@@ -44,8 +42,6 @@ namespace Android.Views
     public partial interface IViewParent : IJavaObject
     {
         IViewParent Parent { get; }
-        void RequestLayout();
-        void RequestDisallowInterceptTouchEvent(bool disallowIntercept);
     }
 
     public abstract partial class InputEvent : Java.Lang.Object { }
@@ -58,22 +54,15 @@ namespace Android.Views
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, MetaKeyStates metaState) =>
             new MotionEvent { DownTime = downTime, EventTime = eventTime, Action = action, x = x, y = y };
 
-        public static MotionEvent Obtain(MotionEvent other) =>
-            new MotionEvent { DownTime = other.DownTime, EventTime = other.EventTime, Action = other.Action, x = other.x, y = other.y, RawX = other.RawX, RawY = other.RawY };
 
         public MotionEventActions Action { get; set; }
         public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
         public long DownTime { get; private set; }
         public long EventTime { get; private set; }
-        public float X => x;
-        public float Y => y;
         public float RawX { get; internal set; }
         public float RawY { get; internal set; }
-        public int PointerCount => 1;
         public float GetX() => x;
         public float GetY() => y;
-        public void SetLocation(float x, float y) { this.x = x; this.y = y; }
-        public void OffsetLocation(float deltaX, float deltaY) { x += deltaX; y += deltaY; }
         public void Recycle() { }
         public override string ToString() => $"MotionEvent {{ action={Action} x={x} y={y} }}";
     }
@@ -81,16 +70,10 @@ namespace Android.Views
     public partial class KeyEvent : InputEvent
     {
         public KeyEvent(KeyEventActions action, Keycode code) { Action = action; KeyCode = code; DownTime = EventTime = System.Environment.TickCount64; }
-        public KeyEvent(long downTime, long eventTime, KeyEventActions action, Keycode code, int repeat)
-        {
-            DownTime = downTime; EventTime = eventTime; Action = action; KeyCode = code; RepeatCount = repeat;
-        }
         public KeyEventActions Action { get; }
         public Keycode KeyCode { get; }
-        public int RepeatCount { get; }
         public long DownTime { get; }
         public long EventTime { get; }
-        public bool IsCanceled => false;
         public override string ToString() => $"KeyEvent {{ action={Action} keyCode={KeyCode} }}";
     }
 
@@ -102,26 +85,19 @@ namespace Android.Views
         }
 
         readonly List<IOnGlobalLayoutListener> listeners = new List<IOnGlobalLayoutListener>();
-        public event EventHandler GlobalLayout;
-        public bool IsAlive { get; internal set; } = true;
 
         public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener listener) => listeners.Add(listener);
         public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener victim) => listeners.Remove(victim);
-        public void RemoveGlobalOnLayoutListener(IOnGlobalLayoutListener victim) => listeners.Remove(victim);
 
         internal void MergeInto(ViewTreeObserver other)
         {
             other.listeners.AddRange(listeners);
-            other.GlobalLayout += GlobalLayout;
             listeners.Clear();
-            GlobalLayout = null;
-            IsAlive = false;
         }
 
         public void DispatchOnGlobalLayout()
         {
             foreach (var l in listeners.ToArray()) l.OnGlobalLayout();
-            GlobalLayout?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -161,7 +137,6 @@ namespace Android.Views
             public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & ~ModeMask) | ((int)mode & ModeMask);
             public static int GetSize(int measureSpec) => measureSpec & ~ModeMask;
             public static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & ModeMask);
-            public static string ToString(int measureSpec) => "MeasureSpec: " + GetMode(measureSpec) + " " + GetSize(measureSpec);
         }
 
         ViewStates visibility = ViewStates.Visible;
@@ -222,7 +197,6 @@ namespace Android.Views
 
         public bool Selected { get; set; }
         public bool Clickable { get; set; }
-        public bool LongClickable { get; set; }
         public bool Focusable { get; set; }
         public bool FocusableInTouchMode { get; set; }
         public float Elevation { get; set; }
@@ -233,18 +207,8 @@ namespace Android.Views
         public string ContentDescription { get; set; }
 
         public bool IsFocused => AttachedWindow != null && AttachedWindow.FocusedView == this;
-        public bool HasFocus => AttachedWindow?.FocusedView is View f && f.IsSelfOrDescendantOf(this);
         public bool IsAttachedToWindow => AttachedWindow != null;
         public IBinder WindowToken => AttachedWindow?.Token;
-        public bool IsShown
-        {
-            get
-            {
-                if (AttachedWindow == null) return false;
-                for (View v = this; v != null; v = v.Parent as View) if (v.visibility != ViewStates.Visible) return false;
-                return true;
-            }
-        }
 
         internal bool IsSelfOrDescendantOf(View ancestor)
         {
@@ -310,17 +274,14 @@ namespace Android.Views
 
         public void Layout(int l, int t, int r, int b)
         {
-            int oldW = Width, oldH = Height;
             bool changed = l != Left || t != Top || r != Right || b != Bottom;
             Left = l; Top = t; Right = r; Bottom = b;
             HasBeenLaidOut = true;
-            if (changed && (oldW != r - l || oldH != b - t)) OnSizeChanged(r - l, b - t, oldW, oldH);
             OnLayout(changed, l, t, r, b);
             LayoutRequestedFlag = false;
         }
 
         protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom) { }
-        protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh) { }
 
         public bool IsLayoutRequested => LayoutRequestedFlag;
 
@@ -339,23 +300,35 @@ namespace Android.Views
             AttachedWindow?.RequestTraversal(false);
         }
 
-        public void PostInvalidate() { if (AttachedWindow != null) Post(Invalidate); }
 
         internal void CheckThread()
         {
-            if (AttachedWindow != null && AndroidHost.Current is AndroidHost h && !h.IsUiThread)
+            if (AttachedWindow != null && !Host.IsUiThread)
                 throw new AndroidRuntimeException("Only the original thread that created a view hierarchy can touch its views.");
         }
 
-        public void GetWindowVisibleDisplayFrame(Rect outRect) => AndroidHost.Require().VisibleDisplayFrame(outRect);
+        public void GetWindowVisibleDisplayFrame(Rect outRect) => Host.VisibleDisplayFrame(outRect);
+        internal AndroidHost Host => Context?.Host ?? AndroidHost.Require();
 
         public void GetLocationInWindow(int[] location)
         {
             int x = 0, y = 0;
-            for (View v = this; v != null; v = v.Parent as View) { x += v.Left; y += v.Top; }
+            for (View v = this; v != null; v = v.Parent as View)
+            {
+                x += v.Left; y += v.Top;
+                if (v.Parent is View p) { x -= p.ScrollX; y -= p.ScrollY; }
+            }
             location[0] = x; location[1] = y;
         }
-        public void GetLocationOnScreen(int[] location) => GetLocationInWindow(location);
+
+        public int ScrollX { get; private set; }
+        public int ScrollY { get; private set; }
+        public virtual void ScrollTo(int x, int y)
+        {
+            if (x == ScrollX && y == ScrollY) return;
+            ScrollX = x; ScrollY = y;
+            Invalidate();
+        }
 
         // ---------- drawing ----------
         public Drawable Background
@@ -363,8 +336,6 @@ namespace Android.Views
             get => background;
             set { background = value; Invalidate(); }
         }
-        public void SetBackgroundDrawable(Drawable d) => Background = d;
-        public void SetBackgroundResource(int resid) => Background = resid == 0 ? null : Context.GetDrawable(resid);
         public virtual void SetBackgroundColor(Color color)
         {
             if (background is ColorDrawable cd) { cd.Color = color; Invalidate(); }
@@ -412,8 +383,7 @@ namespace Android.Views
         protected virtual void OnAttachedToWindow() { }
         protected virtual void OnDetachedFromWindow() { }
 
-        public bool Post(Action action) { AndroidHost.Require().Post(action, 0); return true; }
-        public bool PostDelayed(Action action, long delayMillis) { AndroidHost.Require().Post(action, delayMillis); return true; }
+        public bool Post(Action action) { Host.Post(action, 0); return true; }
 
         // ---------- events ----------
         public event EventHandler Click { add { click += value; Clickable = true; } remove { click -= value; } }
@@ -421,6 +391,7 @@ namespace Android.Views
         public event EventHandler<FocusChangeEventArgs> FocusChange;
         public event EventHandler<KeyEventArgs> KeyPress;
         internal bool HasClickHandler => click != null;
+        internal bool HasTouchHandler => Touch != null;
 
         public void SetOnKeyListener(IOnKeyListener l) { keyListener = l; }
 
@@ -444,7 +415,7 @@ namespace Android.Views
 
         public virtual bool OnTouchEvent(MotionEvent e)
         {
-            bool clickable = Clickable || LongClickable;
+            bool clickable = Clickable;
             if (!enabled) return clickable;
             if (!clickable) return false;
             if (e.ActionMasked == MotionEventActions.Up)
@@ -528,7 +499,6 @@ namespace Android.Views
         }
 
         readonly List<View> children = new List<View>();
-        bool disallowIntercept;
 
         public ViewGroup(Context context) : base(context) { }
         public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -539,7 +509,6 @@ namespace Android.Views
         IViewParent IViewParent.Parent => Parent;
         public int ChildCount => children.Count;
         public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
-        public int IndexOfChild(View child) => children.IndexOf(child);
         internal IReadOnlyList<View> Children => children;
         public bool ClipChildren { get; private set; } = true;
         public void SetClipChildren(bool clipChildren) { ClipChildren = clipChildren; Invalidate(); }
@@ -563,7 +532,6 @@ namespace Android.Views
             child.Parent = this;
             if (index < 0 || index > children.Count) children.Add(child); else children.Insert(index, child);
             if (AttachedWindow != null) child.DispatchAttached(AttachedWindow);
-            OnViewAdded(child);
             RequestLayout();
             Invalidate();
         }
@@ -581,26 +549,17 @@ namespace Android.Views
             children.RemoveAt(index);
             if (child.AttachedWindow != null) child.DispatchDetached();
             child.Parent = null;
-            OnViewRemoved(child);
             RequestLayout();
             Invalidate();
         }
 
         public void RemoveAllViews() { while (children.Count > 0) RemoveViewAt(children.Count - 1); }
 
-        public virtual void OnViewAdded(View child) { }
-        public virtual void OnViewRemoved(View child) { }
 
         protected virtual LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
         internal virtual LayoutParams NewLayoutParams(int width, int height) => new MarginLayoutParams(width, height);
         public virtual LayoutParams GenerateLayoutParams(IAttributeSet attrs) => LayoutAttributes.Create(this, attrs);
 
-        public void RequestDisallowInterceptTouchEvent(bool disallowIntercept)
-        {
-            this.disallowIntercept = disallowIntercept;
-            (Parent as ViewGroup)?.RequestDisallowInterceptTouchEvent(disallowIntercept);
-        }
-        internal bool DisallowIntercept { get => disallowIntercept; set => disallowIntercept = value; }
 
         public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
         internal void SetMeasuredInternal(int w, int h) => SetMeasuredDimension(w, h);
@@ -619,27 +578,6 @@ namespace Android.Views
                 : MeasureSpec.MakeMeasureSpec(size, MeasureSpecMode.AtMost);
         }
 
-        protected void MeasureChild(View child, int parentWidthMeasureSpec, int parentHeightMeasureSpec)
-        {
-            var lp = child.LayoutParameters;
-            child.Measure(GetChildMeasureSpec(parentWidthMeasureSpec, PaddingLeft + PaddingRight, lp.Width),
-                          GetChildMeasureSpec(parentHeightMeasureSpec, PaddingTop + PaddingBottom, lp.Height));
-        }
-
-        protected void MeasureChildWithMargins(View child, int parentWidthMeasureSpec, int widthUsed, int parentHeightMeasureSpec, int heightUsed)
-        {
-            var lp = child.LayoutParameters;
-            var m = lp as MarginLayoutParams;
-            int mh = m == null ? 0 : m.LeftMargin + m.RightMargin, mv = m == null ? 0 : m.TopMargin + m.BottomMargin;
-            child.Measure(GetChildMeasureSpec(parentWidthMeasureSpec, PaddingLeft + PaddingRight + mh + widthUsed, lp.Width),
-                          GetChildMeasureSpec(parentHeightMeasureSpec, PaddingTop + PaddingBottom + mv + heightUsed, lp.Height));
-        }
-
-        protected void MeasureChildren(int widthMeasureSpec, int heightMeasureSpec)
-        {
-            foreach (var c in children) if (c.Visibility != ViewStates.Gone) MeasureChild(c, widthMeasureSpec, heightMeasureSpec);
-        }
-
         protected override void DispatchDraw(Canvas canvas)
         {
             long time = System.Environment.TickCount64;
@@ -650,7 +588,7 @@ namespace Android.Views
         protected virtual bool DrawChild(Canvas canvas, View child, long drawingTime)
         {
             canvas.Save();
-            canvas.Translate(child.Left, child.Top);
+            canvas.Translate(child.Left - ScrollX, child.Top - ScrollY);
             if (ClipChildren) canvas.ClipRect(0, 0, child.Width, child.Height);
             child.Draw(canvas);
             canvas.Restore();
@@ -726,13 +664,10 @@ namespace Android.Views
         public View DecorView => Decor;
         public View CurrentFocus => FocusedView;
         public WindowManagerFlags Flags { get; private set; }
-        public SoftInput SoftInputMode { get; private set; }
         internal int LayoutWidth = ViewGroup.LayoutParams.MatchParent, LayoutHeight = ViewGroup.LayoutParams.WrapContent;
 
         public void AddFlags(WindowManagerFlags flags) => Flags |= flags;
-        public void ClearFlags(WindowManagerFlags flags) => Flags &= ~flags;
         public void SetLayout(int width, int height) { LayoutWidth = width; LayoutHeight = height; RequestTraversal(true); }
-        public void SetSoftInputMode(SoftInput mode) => SoftInputMode = mode;
         public View FindViewById(int id) => Decor.FindViewById(id);
 
         internal bool IsAttached => Decor.AttachedWindow == this;
@@ -761,7 +696,7 @@ namespace Android.Views
         {
             if (layout && !InLayout) LayoutPending = true;
             DrawPending = true;
-            if (IsAttached) AndroidHost.Current?.ScheduleTraversal();
+            if (IsAttached) Context.Host.ScheduleTraversal();
         }
 
         internal void SetFocus(View view)
@@ -773,9 +708,13 @@ namespace Android.Views
             view?.DispatchFocusChanged(true);
         }
 
+        /// <summary>The focused view is being removed or hidden: it loses focus, and the soft keyboard goes with its editor.</summary>
         internal void ClearFocusIn(View subtree)
         {
-            if (FocusedView != null && FocusedView.IsSelfOrDescendantOf(subtree)) SetFocus(null);
+            if (FocusedView == null || !FocusedView.IsSelfOrDescendantOf(subtree)) return;
+            bool editor = FocusedView is Android.Widget.EditText;
+            SetFocus(null);
+            if (editor) Context.Host.KeyboardShown = false;
         }
 
         /// <summary>Measure and lay out (when asked), tell the observers, then draw into a new recording canvas.</summary>
@@ -832,8 +771,6 @@ namespace Android.Views.InputMethods
         readonly AndroidHost host;
         internal InputMethodManager(AndroidHost host) { this.host = host; }
 
-        public bool IsAcceptingText => host.KeyboardShown;
-        public bool IsActive => host.KeyboardShown;
 
         public bool ShowSoftInput(View view, ShowFlags flags)
         {
@@ -850,6 +787,5 @@ namespace Android.Views.InputMethods
             return was;
         }
 
-        public void ToggleSoftInput(ShowFlags showFlags, HideSoftInputFlags hideFlags) => host.KeyboardShown = !host.KeyboardShown;
     }
 }

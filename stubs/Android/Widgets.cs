@@ -1,5 +1,5 @@
-// Stand-in for Android (Mono.Android): Android.Widget (text, buttons, images, adapters, lists, spinners, toasts), used
-// to run the app on this machine. Sizes are estimated from text length and text size (no fonts here).
+// Stand-in for Android (Mono.Android) used to run the app on this machine: Android.Widget (text, buttons, images, adapters, lists).
+// Sizes are estimated from text length and text size (no fonts here).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,10 +44,8 @@ namespace Android.Widget
 
         public TextPaint Paint { get; } = new TextPaint();
         public event EventHandler<EditorActionEventArgs> EditorAction;
-        public event EventHandler<TextChangedEventArgs> TextChanged;
 
         public string Text { get => text; set => SetText(value, BufferType.Normal); }
-        public Java.Lang.ICharSequence TextFormatted { get => new Java.Lang.String(text); set => Text = value?.ToString(); }
         public string Hint { get; set; }
         public GravityFlags Gravity { get; set; } = GravityFlags.Top | GravityFlags.Start;
         public InputTypes InputType { get; set; }
@@ -75,7 +73,6 @@ namespace Android.Widget
         {
             string old = text;
             text = value ?? string.Empty;
-            OnTextChanged(new Java.Lang.String(text), 0, old.Length, text.Length);
             if (old != text)
             {
                 var lp = LayoutParameters;
@@ -97,11 +94,8 @@ namespace Android.Widget
             Replace(text + source);
         }
 
-        protected virtual void OnTextChanged(Java.Lang.ICharSequence text, int start, int lengthBefore, int lengthAfter) =>
-            TextChanged?.Invoke(this, new TextChangedEventArgs(text, start, lengthBefore, lengthAfter));
 
         public void SetFilters(IInputFilter[] filters) { this.filters = filters ?? new IInputFilter[0]; }
-        public IInputFilter[] GetFilters() => filters;
 
         public void SetTextColor(Color color) { textColor = color; Invalidate(); }
         public void SetHintTextColor(Color color) { HintTextColor = color; Invalidate(); }
@@ -137,7 +131,7 @@ namespace Android.Widget
                 EditorAction(this, args);
                 if (args.Handled) return;
             }
-            if (actionCode == ImeAction.Done && WindowToken != null) AndroidHost.Require().KeyboardShown = false;
+            if (actionCode == ImeAction.Done && WindowToken != null) Host.KeyboardShown = false;
         }
 
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
@@ -193,7 +187,7 @@ namespace Android.Widget
         public override bool OnTouchEvent(MotionEvent e)
         {
             bool handled = base.OnTouchEvent(e);
-            if (e.ActionMasked == MotionEventActions.Up && Enabled && IsFocused) AndroidHost.Require().KeyboardShown = true;
+            if (e.ActionMasked == MotionEventActions.Up && Enabled && IsFocused) Host.KeyboardShown = true;
             return handled;
         }
     }
@@ -251,8 +245,6 @@ namespace Android.Widget
     {
         public Switch(Context context) : base(context) { }
         public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public string TextOn { get; set; }
-        public string TextOff { get; set; }
     }
 
     public partial class CheckBox : CompoundButton
@@ -283,14 +275,12 @@ namespace Android.Widget
         public Drawable Drawable => drawable;
         public bool CropToPadding { get; set; }
         public bool AdjustViewBounds { get; private set; }
-        public int ImageAlpha { get; set; } = 255;
         internal Color? ColorFilter { get; private set; }
         internal PorterDuff.Mode ColorFilterMode { get; private set; }
 
         public void SetImageResource(int resId) => SetImageDrawable(resId == 0 ? null : Context.GetDrawable(resId));
         public void SetImageDrawable(Drawable drawable) { this.drawable = drawable; Invalidate(); }
         public void SetScaleType(ScaleType scaleType) => this.scaleType = scaleType;
-        public ScaleType GetScaleType() => scaleType;
         public void SetAdjustViewBounds(bool adjustViewBounds) => AdjustViewBounds = adjustViewBounds;
         public void SetColorFilter(Color color, PorterDuff.Mode mode) { ColorFilter = color; ColorFilterMode = mode; Invalidate(); }
         public void SetColorFilter(Color color) => SetColorFilter(color, PorterDuff.Mode.SrcAtop);
@@ -322,9 +312,6 @@ namespace Android.Widget
     {
         public ProgressBar(Context context) : base(context) { }
         public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public bool Indeterminate { get; set; } = true;
-        public int Progress { get; set; }
-        public int Max { get; set; } = 100;
 
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
@@ -340,7 +327,7 @@ namespace Android.Widget
         public string Text { get; }
         public ToastLength Duration { get; set; }
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(context, text, duration);
-        public void Show() => AndroidHost.Require().ShowToast(Text, Duration);
+        public void Show() => Context.Host.ShowToast(Text, Duration);
         public void Cancel() { }
     }
 
@@ -349,18 +336,12 @@ namespace Android.Widget
     public partial interface IAdapter : IJavaObject
     {
         int Count { get; }
-        bool HasStableIds { get; }
-        bool IsEmpty { get; }
         Java.Lang.Object GetItem(int position);
         long GetItemId(int position);
         View GetView(int position, View convertView, ViewGroup parent);
     }
 
-    public partial interface IListAdapter : IAdapter
-    {
-        bool AreAllItemsEnabled();
-        bool IsEnabled(int position);
-    }
+    public partial interface IListAdapter : IAdapter { }
 
     public partial interface ISpinnerAdapter : IAdapter
     {
@@ -378,12 +359,7 @@ namespace Android.Widget
         public abstract long GetItemId(int position);
         public abstract View GetView(int position, View convertView, ViewGroup parent);
         public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
-        public virtual bool HasStableIds => false;
-        public virtual bool IsEmpty => Count == 0;
-        public virtual bool AreAllItemsEnabled() => true;
-        public virtual bool IsEnabled(int position) => true;
         public virtual void NotifyDataSetChanged() => Changed?.Invoke();
-        public virtual void NotifyDataSetInvalidated() => Changed?.Invoke();
     }
 
     public abstract partial class BaseAdapter<T> : BaseAdapter
@@ -401,10 +377,8 @@ namespace Android.Widget
         readonly int resource, fieldId;
         int dropDownResource;
 
-        public ArrayAdapter(Context context, int resource) : this(context, resource, 0, new List<T>()) { }
         public ArrayAdapter(Context context, int textViewResourceId, T[] objects) : this(context, textViewResourceId, 0, objects) { }
         public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects) : this(context, textViewResourceId, 0, objects) { }
-        public ArrayAdapter(Context context, int resource, int textViewResourceId, T[] objects) : this(context, resource, textViewResourceId, (IList<T>)objects) { }
         public ArrayAdapter(Context context, int resource, int textViewResourceId, IList<T> objects)
         {
             Context = context; this.resource = dropDownResource = resource; fieldId = textViewResourceId; this.objects = new List<T>(objects);
@@ -414,11 +388,6 @@ namespace Android.Widget
         public override int Count => objects.Count;
         public override T this[int position] => objects[position];
         public override long GetItemId(int position) => position;
-        public int GetPosition(T item) => objects.IndexOf(item);
-        public void Add(T item) { objects.Add(item); NotifyDataSetChanged(); }
-        public void Insert(T item, int index) { objects.Insert(index, item); NotifyDataSetChanged(); }
-        public void Remove(T item) { objects.Remove(item); NotifyDataSetChanged(); }
-        public void Clear() { objects.Clear(); NotifyDataSetChanged(); }
         public void SetDropDownViewResource(int resource) => dropDownResource = resource;
 
         public override View GetView(int position, View convertView, ViewGroup parent) => CreateViewFromResource(resource, position, convertView, parent);
@@ -467,7 +436,6 @@ namespace Android.Widget
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
-        public event EventHandler NothingSelected;
 
         internal IAdapter RawAdapter
         {
@@ -482,7 +450,6 @@ namespace Android.Widget
         }
 
         public int Count => adapter?.Count ?? 0;
-        public Java.Lang.Object GetItemAtPosition(int position) => adapter == null || position < 0 ? null : adapter.GetItem(position);
         internal abstract void OnDataChanged();
 
         public bool PerformItemClick(View view, int position, long id)
@@ -494,8 +461,7 @@ namespace Android.Widget
 
         internal void FireItemSelected(int position)
         {
-            if (position < 0) NothingSelected?.Invoke(this, EventArgs.Empty);
-            else ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, GetChildAt(0), position, adapter?.GetItemId(position) ?? position));
+            if (position >= 0) ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, GetChildAt(0), position, adapter?.GetItemId(position) ?? position));
         }
     }
 
@@ -552,7 +518,7 @@ namespace Android.Widget
                 for (int i = 0; i < ChildCount; i++)
                 {
                     var c = GetChildAt(i);
-                    if (e.GetY() >= c.Top && e.GetY() < c.Bottom && (RawAdapter as IListAdapter)?.IsEnabled(i) != false)
+                    if (e.GetY() >= c.Top && e.GetY() < c.Bottom)
                     {
                         PerformItemClick(c, i, RawAdapter.GetItemId(i));
                         break;
@@ -577,10 +543,7 @@ namespace Android.Widget
         public SpinnerMode Mode { get; } = SpinnerMode.Dropdown;
         public ISpinnerAdapter Adapter { get => (ISpinnerAdapter)RawAdapter; set => RawAdapter = value; }
         public int SelectedItemPosition => selected;
-        public Java.Lang.Object SelectedItem => GetItemAtPosition(selected);
-        public long SelectedItemId => selected < 0 || RawAdapter == null ? long.MinValue : RawAdapter.GetItemId(selected);
         public Drawable PopupBackground { get; private set; }
-        public string Prompt { get; set; }
         public GravityFlags Gravity { get; private set; }
         public void SetPopupBackgroundDrawable(Drawable background) => PopupBackground = background;
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;

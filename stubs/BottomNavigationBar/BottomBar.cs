@@ -1,5 +1,4 @@
-// Stand-in for the BottomNavigationBar library (BottomBar): one tab per item of the app's menu resource, shown under the
-// activity's content, used to run the app on this machine.
+// Stand-in for the BottomNavigationBar library used to run the app on this machine: BottomBar, one tab per menu item.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for the BottomNavigationBar library's generated Resource class (its R fields), used to run the app on this machine.
+// Stand-in for the BottomNavigationBar library used to run the app on this machine: its generated Resource (R) fields.
 // Resource.Designer.cs of the app assigns every field at start-up, as Xamarin does for library resources.
 #pragma warning disable 1591
 

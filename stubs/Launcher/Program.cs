@@ -1,6 +1,5 @@
-// The start (stand-in for launching the app on a device): creates the Android host with a phone or tablet screen and the
-// simulated recorders named on the command line, starts the app as Android does, then reads the user's touches from
-// standard input, one command a line.
+// Stand-in for launching the app on an Android device, used to run the app on this machine: the start (host + simulated recorders).
+// Reads the user's touches from standard input, one command a line.
 using System;
 using System.Collections.Generic;
 using System.Reflection;

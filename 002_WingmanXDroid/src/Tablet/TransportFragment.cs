@@ -287,7 +287,7 @@ namespace WingmanX.Droid
 
         private void OnFeatureModeChanged(object sender, EventArgs e)
         {
-            if (falseButton == null || currentSceneLabel == null) { return; }
+            if (falseButton == null) { return; }
 
             bool inMusicMode = UserSettingsViewModel.IsInMusicMode;
 

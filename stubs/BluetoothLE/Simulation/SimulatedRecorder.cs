@@ -61,7 +61,7 @@ namespace BluetoothLE.Simulation
         private static readonly TimeSpan ReportCreationTime = TimeSpan.FromMilliseconds(300);
         // the change flag (group 1..3, bit) of each CLSetting; group 0 = none
         private static readonly int[,] SettingFlags = { { 2, 0x10 }, { 2, 0x20 }, { 1, 0x02 }, { 2, 0x40 }, { 3, 0x01 }, { 1, 0x40 },
-            { 1, 0x80 }, { 0, 0 }, { 3, 0x02 }, { 3, 0x04 }, { 3, 0x04 }, { 3, 0x04 }, { 0, 0 }, { 0, 0 },
+            { 1, 0x80 }, { 0, 0 }, { 3, 0x02 }, { 3, 0x04 }, { 3, 0x04 }, { 3, 0x04 }, { 0, 0 }, { 1, 0x02 },
             { 2, 0x08 }, { 2, 0x08 }, { 2, 0x08 }, { 2, 0x08 }, { 2, 0x08 }, { 2, 0x08 } };
         // ProductID: name, id, display name, inputs
         private static readonly (string Name, int Id, string Display, int Inputs)[] Models =
@@ -139,6 +139,9 @@ namespace BluetoothLE.Simulation
             lists[30].AddRange(new[] { "23.976", "24", "25", "29.97 ND", "29.97 DF", "30 ND", "30 DF" }); selected[30] = 6;
             lists[31].AddRange(new[] { "16 bit", "24 bit", "32 bit" }); selected[31] = 2;
             lists[32].AddRange(new[] { "-12 dBFS", "-18 dBFS", "-20 dBFS" }); selected[32] = 3;
+            // a MixPre has no project, date, microphones, roll, media, file type, rate, depth or tone lists
+            if (RecordDrive == DriveSD)
+                foreach (var id in new[] { 10, 14, 23 }.Concat(Enumerable.Range(25, 8))) lists.Remove(id);
             tcSeconds = DateTime.Now.TimeOfDay.TotalSeconds;   // free run: time of day
             tcSince = fileSince = DateTime.UtcNow;
             tcRunning = true;
@@ -618,7 +621,7 @@ namespace BluetoothLE.Simulation
             var csv = new StringBuilder();
             for (var id = FirstReportList; id <= LastReportList; id++)
             {
-                var list = lists[id];
+                if (!lists.TryGetValue(id, out var list)) continue;
                 var value = selected[id] < list.Count ? list[selected[id]] : string.Empty;
                 csv.Append(Csv(ReportFieldNames[id - FirstReportList])).Append(',').Append(Csv(value)).Append("\r\n");
             }

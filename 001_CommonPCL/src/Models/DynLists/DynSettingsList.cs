@@ -34,7 +34,6 @@ namespace WingmanX.Models.DynLists
             if (!lists.TryGetValue(listID, out DynStringList list))
             {
                 list = new DynStringList();
-                lists[listID] = list;
             }
             return list;
         }

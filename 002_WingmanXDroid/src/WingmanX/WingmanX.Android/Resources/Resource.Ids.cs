@@ -240,6 +240,9 @@ namespace WingmanX.Droid {
             // aapt resource value: 0x7F0A010A
             public const int transport_meter_scroller_fragment = 2131362058;
 
+            // aapt resource value: 0x7F0A010B
+            public const int transport_take_fields = 2131362059;
+
             private Layout()
             {
             }
