@@ -79,6 +79,8 @@ namespace WingmanX.Droid
 			{
 				deviceListViewModel.Activity = ma;
 				remotePasswordViewModel.Activity = ma;
+				deviceListViewModel.RedrawUIOnRotate();
+				remotePasswordViewModel.RedrawOnRotate();
 			}
 
 			return AppState.Instance;
