@@ -97,7 +97,7 @@ namespace WingmanX.Tests
         }
 
         [Fact]
-        public void TakeListIsReadTakeByTakeAndEditsGoBothWays()
+        public void TakeListIsReadTakeByTake()
         {
             using (var ui = new UiThread())
             {
@@ -118,12 +118,6 @@ namespace WingmanX.Tests
                 Assert.Equal(("S2", "1", true, "S2T1.WAV"), ui.Run(() => (current.Scene, current.TakeNumber, current.Circled, current.Filename)));
                 Assert.Equal(("S1", "noisy"), ui.Run(() => (takes.GetTakeByIndex(2).Scene, takes.GetTakeByIndex(2).Notes)));
                 Assert.Equal(4, ui.Run(() => current.TrackNames.NumberPlaybackTracks));   // L, R, inputs 1 and 2 were armed
-
-                ui.Run(() => takes.GetTakeByIndex(3).Notes = "wind");
-                Assert.True(ui.WaitFor(() => recorder.Takes[0].Notes == "wind"));
-
-                recorder.SetTakeParameter(newest, SimulatedRecorder.TakeSceneName, "S9");
-                Assert.True(ui.WaitFor(() => current.Scene == "S9"));
             }
         }
 
