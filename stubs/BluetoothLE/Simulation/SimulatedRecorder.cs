@@ -1,4 +1,4 @@
-// Stand-in for the recorder's firmware (a Sound Devices MixPre / 6-series recorder with its Bluetooth dongle),
+// Stand-in for the recorder's firmware (a MixPre / 6-series recorder with its Bluetooth dongle),
 // simulated: it frames and parses CL-link with its own code (the wire format at the top of the app's CLinkPacket.cs)
 // and answers every command from its own live state. The public members are the recorder's front panel for tests.
 using System;
