@@ -31,16 +31,7 @@ namespace WingmanX.Droid.TakeList
             this.trackIndex = trackIdx;
             this.Tag = labelText + "row";
 
-            this.SetBackgroundColor(DroidApp.lightPrimary);
-            this.SetPadding(0, 10, 0, 10);
-
-            TextView label = new TextView(context);
-            label.SetPadding(20, 0, 0, 0);
-            label.SetTextSize(ComplexUnitType.Dip, 20);
-            label.SetTypeface(DisplayUtils.HelveticaBold, TypefaceStyle.Bold);
-            label.SetTextColor(Color.White);
-            label.Text = labelText;
-            AddView(label, new TableRow.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent));
+            TakeListHelper.AddRowLabel(this, context, labelText);
 
             edit = new UnfocusableEditText(context, null);
             edit.Tag = labelText;
