@@ -121,6 +121,38 @@ namespace WingmanX.Tests
             }
         }
 
+        // a link to a recorder that never answers
+        class SilentLink : ITransmitPort, IReceivePort
+        {
+            public int Sent;
+            public event EventHandler<WingmanX.Models.CLink.CLinkDataReceivedEventArgs> DataReceived;
+            public byte[] TransmitBuffer => null;
+            public void Send(byte[] data, int bytesToSend, bool throttleBuffers) => Sent++;
+            public void Send() { }
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void UnansweredCommandBreaksTheConnection()
+        {
+            using (var ui = new UiThread())
+            {
+                var link = new SilentLink();
+                var broken = 0;
+                ui.Run(() =>
+                {
+                    var device = new WingmanX.Models.CLink.CLinkDevice(ui, new Screens());
+                    device.BreakConnection += (s, e) => broken++;
+                    device.DeviceInfo = new DeviceInfo(Guid.NewGuid(), "rec");
+                    device.TransmitPort = link;
+                    device.ReceivePort = link;
+                });
+
+                Assert.True(ui.WaitFor(() => broken == 1, 8000));
+                Assert.Equal(1, link.Sent);   // the other commands wait for the answer that never came
+            }
+        }
+
         [Fact]
         public void RecorderOutOfRangeDisconnectsAndScanningStartsAgain()
         {
