@@ -477,6 +477,7 @@ namespace WingmanX.Droid
                             tview.Measure(1, 1);
                             Spinner sp = new SoundReportSelector(this.soundTable.Context, (SoundReportFields)(i - 1), this.soundReportsViewModel.SoundReports.GetFromField((SoundReportFields)(i - 1)).Options, this.updateSelectedMedia);
                             sp.SetSelection(this.prefs.GetInt("TargetMedia", 0));
+                            this.soundReportsViewModel.SelectedMedia = (CLSoundReportDrive)this.prefs.GetInt("TargetMedia", 0);
                             row.AddView(sp, new TableRow.LayoutParams(0, tview.MeasuredHeight, colWeight));
                         }
                         break;
