@@ -228,7 +228,7 @@ namespace Android.App
             this.items = items; this.checkedItems = checkedItems; multiChoice = handler;
         }
 
-        /// <summary>Title, message, custom view, check items and buttons (neutral, negative, positive) in one column.</summary>
+        /// <summary>Title, message, custom view, check items and buttons (neutral, negative, positive) in one column; the custom view gets the height the others leave.</summary>
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -242,7 +242,7 @@ namespace Android.App
             if (view != null)
             {
                 (view.Parent as ViewGroup)?.RemoveView(view);
-                content.AddView(view, view.LayoutParameters ?? new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
+                content.AddView(view, new LinearLayout.LayoutParams(view.LayoutParameters ?? new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent)) { Weight = 1 });   // the height that title and buttons leave
             }
             if (items != null)
                 for (int i = 0; i < items.Length; i++)

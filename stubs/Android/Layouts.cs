@@ -69,14 +69,16 @@ namespace Android.Widget
                     if (mainMode == MeasureSpecMode.Exactly) { deferred[i] = true; used += mMain; continue; }
                     lpMain = ViewGroup.LayoutParams.WrapContent;   // no space to share out: measured as wrap_content, as Android does
                 }
-                MeasureKid(c, GetChildMeasureSpec(mainSpec, used + mMain, lpMain), GetChildMeasureSpec(crossSpec, padCross + mCross, lpCross));
+                // after a weighted child, Android measures as if no space were used: the weights share out the rest
+                MeasureKid(c, GetChildMeasureSpec(mainSpec, (totalWeight == 0 ? used : padMain) + mMain, lpMain), GetChildMeasureSpec(crossSpec, padCross + mCross, lpCross));
                 used += (vert ? c.MeasuredHeight : c.MeasuredWidth) + mMain;
                 maxCross = Math.Max(maxCross, (vert ? c.MeasuredWidth : c.MeasuredHeight) + mCross);
             }
 
             if (totalWeight > 0 && mainMode != MeasureSpecMode.Unspecified)
             {
-                int remaining = mainSize - used;
+                int target = mainMode == MeasureSpecMode.AtMost ? Math.Min(used, mainSize) : mainSize;   // wrap_content shares out only an overflow, as Android does
+                int remaining = target - used;
                 float weightSum = WeightSum > 0 ? WeightSum : totalWeight;
                 for (int i = 0; i < kids.Length; i++)
                 {
@@ -91,7 +93,7 @@ namespace Android.Widget
                     MeasureKid(c, MeasureSpec.MakeMeasureSpec(childMain, MeasureSpecMode.Exactly), GetChildMeasureSpec(crossSpec, padCross + mCross, vert ? lp.Width : lp.Height));
                     maxCross = Math.Max(maxCross, (vert ? c.MeasuredWidth : c.MeasuredHeight) + mCross);
                 }
-                used = mainSize;
+                used = target;
             }
 
             int mainResult = ResolveSize(Math.Max(used, vert ? SuggestedMinimumHeight : SuggestedMinimumWidth), mainSpec);
