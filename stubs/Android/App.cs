@@ -343,6 +343,7 @@ namespace Android.App
 namespace Android.Support.V4.App
 {
     using Android.App;
+    using View = Android.Views.View;
 
     public partial class FragmentActivity : Activity
     {

@@ -516,7 +516,8 @@ namespace Android.Host
         }
 
         /// <summary>Visible and given an area by the last layout (a view never laid out has none).</summary>
-        static bool Shown(View v) => v.Visibility == ViewStates.Visible && v.Width > 0 && v.Height > 0;
+        static bool Shown(View v) => v.Visibility == ViewStates.Visible && v.Width > 0 && v.Height > 0
+            && !(v.Parent is View p && (v.Right <= p.ScrollX || v.Left >= p.ScrollX + p.Width));   // not scrolled out sideways (a pager's other pages)
 
         static IEnumerable<View> VisibleTree(View v)
         {
@@ -694,9 +695,11 @@ namespace Android.Host
             Settle();
         }
 
-        /// <summary>A vertical swipe of 400 px starting at the view's centre (up: the finger moves up); when the centre
+        public void Swipe(string idOrText, bool up) => Swipe(idOrText, 0, up ? -400 : 400);
+
+        /// <summary>A swipe of (dx, dy) px, 400 px up, down, left or right, starting at the view's centre; when the centre
         /// falls in a gap that nothing in the view takes touches in, the finger lands on the first part of it that does.</summary>
-        public void Swipe(string idOrText, bool up)
+        public void Swipe(string idOrText, float dx, float dy)
         {
             Run(() =>
             {
@@ -707,10 +710,9 @@ namespace Android.Host
                 bool Under(View c) { var (ox, oy) = Origin(c); return x >= ox && y >= oy && x < ox + c.Width && y < oy + c.Height; }
                 if (!VisibleTree(v).Any(c => Takes(c) && Under(c)) && VisibleTree(v).FirstOrDefault(Takes) is View part)
                     (x, y) = Centre(part);
-                float dy = up ? -400 : 400;
                 var events = new List<(MotionEventActions, float, float)> { (MotionEventActions.Down, x, y) };
-                for (int i = 1; i <= 4; i++) events.Add((MotionEventActions.Move, x, y + dy * i / 4));
-                events.Add((MotionEventActions.Up, x, y + dy));
+                for (int i = 1; i <= 4; i++) events.Add((MotionEventActions.Move, x + dx * i / 4, y + dy * i / 4));
+                events.Add((MotionEventActions.Up, x + dx, y + dy));
                 Gesture(v, events);
             });
             Settle();

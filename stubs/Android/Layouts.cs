@@ -343,3 +343,100 @@ namespace Android.Support.V4.Widget
         }
     }
 }
+
+namespace Android.Support.V4.View
+{
+    using System.Collections.Generic;
+    using View = Android.Views.View;
+
+    /// <summary>The adapter's pages side by side, each as wide as the pager, the current one in view (scrolled to);
+    /// a sideways swipe of more than 80 px moves to the next or the previous page.</summary>
+    public partial class ViewPager : ViewGroup
+    {
+        public partial class PageSelectedEventArgs : EventArgs
+        {
+            public PageSelectedEventArgs(int position) { Position = position; }
+            public int Position { get; }
+        }
+
+        readonly List<Java.Lang.Object> items = new List<Java.Lang.Object>();
+        PagerAdapter adapter;
+        int current;
+        float downX, downY;
+
+        public ViewPager(Context context) : base(context) { }
+        public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+        public event EventHandler<PageSelectedEventArgs> PageSelected;
+
+        public PagerAdapter Adapter
+        {
+            get => adapter;
+            set
+            {
+                for (int i = 0; i < items.Count; i++) adapter.DestroyItem(this, i, items[i]);
+                items.Clear();
+                adapter = value;
+                current = 0;
+                for (int i = 0; i < (adapter?.Count ?? 0); i++) items.Add(adapter.InstantiateItem(this, i));
+                RequestLayout();
+            }
+        }
+
+        public int CurrentItem
+        {
+            get => current;
+            set
+            {
+                int item = Math.Max(0, Math.Min(value, items.Count - 1));
+                if (item == current) return;
+                current = item;
+                ScrollTo(current * Width, 0);
+                PageSelected?.Invoke(this, new PageSelectedEventArgs(current));
+            }
+        }
+
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            int w = MeasureSpec.GetSize(widthMeasureSpec), h = MeasureSpec.GetSize(heightMeasureSpec);
+            SetMeasuredDimension(w, h);
+            foreach (var c in Children.Where(c => c.Visibility != ViewStates.Gone))
+                c.Measure(MeasureSpec.MakeMeasureSpec(w, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(h, MeasureSpecMode.Exactly));
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            int w = r - l;
+            foreach (var c in Children.Where(c => c.Visibility != ViewStates.Gone))
+            {
+                int page = items.FindIndex(o => adapter.IsViewFromObject(c, o));
+                if (page >= 0) c.Layout(page * w, 0, (page + 1) * w, b - t);
+            }
+            ScrollTo(current * w, 0);
+        }
+
+        public override bool OnInterceptTouchEvent(MotionEvent ev)
+        {
+            if (ev.ActionMasked == MotionEventActions.Down) { downX = ev.GetX(); downY = ev.GetY(); }
+            float dx = Math.Abs(ev.GetX() - downX);
+            return ev.ActionMasked == MotionEventActions.Move && dx > 20 && dx > Math.Abs(ev.GetY() - downY);
+        }
+
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (e.ActionMasked == MotionEventActions.Down) { downX = e.GetX(); downY = e.GetY(); }
+            if (e.ActionMasked == MotionEventActions.Up && Math.Abs(e.GetX() - downX) > 80)
+                CurrentItem = current + (e.GetX() < downX ? 1 : -1);
+            return true;
+        }
+    }
+
+    /// <summary>The pages of a ViewPager: how many, and the object that stands for each (its view, or what owns it).</summary>
+    public abstract partial class PagerAdapter : Java.Lang.Object
+    {
+        public abstract int Count { get; }
+        public abstract bool IsViewFromObject(View view, Java.Lang.Object @object);
+        public abstract Java.Lang.Object InstantiateItem(ViewGroup container, int position);
+        public abstract void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object);
+    }
+}

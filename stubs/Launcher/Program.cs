@@ -12,7 +12,7 @@ namespace Launcher
     {
         const string Usage =
             "usage: dotnet run --project stubs/Launcher -- [--tablet] [--data DIR] --recorder SPEC [--recorder SPEC ...]\n" +
-            "commands (one a line): screen | tap X | type X text | pick X n | swipe X up|down | back | pause | resume | rotate | wait ms | quit\n" +
+            "commands (one a line): screen | tap X | type X text | pick X n | swipe X up|down|left|right | back | pause | resume | rotate | wait ms | quit\n" +
             "X is an id name (record_button) or a visible text; quote it if it has spaces (tap \"Take List\").";
 
         public static int Main(string[] args)
@@ -85,8 +85,9 @@ namespace Launcher
                     {
                         int cut = rest.LastIndexOf(' ');
                         string dir = cut < 0 ? "" : rest.Substring(cut + 1);
-                        if (dir != "up" && dir != "down") throw new ArgumentException("swipe X up|down");
-                        host.Swipe(Target(rest.Substring(0, cut)), dir == "up");
+                        int dx = dir == "left" ? -400 : dir == "right" ? 400 : 0, dy = dir == "up" ? -400 : dir == "down" ? 400 : 0;
+                        if (dx == 0 && dy == 0) throw new ArgumentException("swipe X up|down|left|right");
+                        host.Swipe(Target(rest.Substring(0, cut)), dx, dy);
                         break;
                     }
                 case "back": host.Back(); break;

@@ -76,6 +76,31 @@ namespace WingmanX.Tests
             }
         }
 
+        [Fact]
+        public void PhoneArmsATrackOnTheMetersPageAndADisconnectBringsBackTheTransportPage()
+        {
+            var recorder = Recorder(14);
+            using (var host = App.Start(false, recorder))
+            {
+                host.WaitForScreen("connection_button [connection_green]", 15000);
+                Assert.True(host.WaitFor(() => host.Run(() => Strips(host.Activity.Window.DecorView).Any(s => s.isValid && s.Meter.ShortLabel == "3"
+                    && s.userAllowedToArm && ((View)s.Parent).Id == WingmanX.Droid.Resource.Id.meters_page)), 15000));
+                host.Tap("3");   // the transport page's meters do not arm on a phone
+                host.Wait(1000);
+                Assert.Equal(0x0003, Arms(recorder));
+
+                host.Swipe("background", -400, 0);
+                host.WaitForScreen("MetersBlock meters_page");
+                Assert.DoesNotContain("record_button", host.Screen());
+                host.Tap("3");
+                Assert.True(host.WaitFor(() => Arms(recorder) == 0x0043, 10000), "arms " + Arms(recorder).ToString("x4"));
+
+                RecorderRange.Remove(recorder);
+                host.WaitForScreen("record_button");
+                Assert.DoesNotContain("meters_page", host.Screen());
+            }
+        }
+
         [Theory]
         [InlineData(12, false, 3, 14)]   // MIX688: tracks and inputs, tracks and returns, outputs
         [InlineData(13, false, 2, 5)]    // MixPre-3: outputs and inputs, outputs and aux

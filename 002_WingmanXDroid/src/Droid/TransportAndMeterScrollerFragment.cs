@@ -1,22 +1,48 @@
 using System;
 using Android.OS;
+using Android.Support.V4.View;
 using Android.Views;
+
+using WingmanX.Models;
+using WingmanX.Droid.Meters;
 
 namespace WingmanX.Droid
 {
 	/// <summary>
-	/// The first tab: hosts the transport page (TransportFragment, which carries the meters block) as a child fragment,
-	/// and lets it draw only while this tab is resumed.
+	/// The first tab: hosts the transport page (TransportFragment, which carries the meters block) as a child fragment.
+	/// On a phone a swipe to the side shows the meters page, a MetersBlock in horizontal configuration, where tracks
+	/// are armed and named. Only the page in view draws, and only while this tab is resumed.
 	/// </summary>
 	public class TransportAndMeterScrollerFragment : Android.Support.V4.App.Fragment
 	{
 		private const string transportFragTag = "transportFragment";
 
 		private TransportFragment transportFragment;
+		private ViewPager pager;            // phones only
+		private MetersBlock metersBlock;    // the meters page
+		private bool resumed;
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
 			View view = inflater.Inflate(Resource.Layout.transport_meter_scroller_fragment, container, false);
+
+			pager = view.FindViewById<ViewPager>(Resource.Id.transport_meter_pager);
+			if (pager != null)
+			{
+				metersBlock = view.FindViewById<MetersBlock>(Resource.Id.meters_page);
+				metersBlock.SetToHorizontalConfiguration();
+				AppState.Instance.MeterViewModel.MetersChanged += metersBlock.OnUpdateMeters;
+				AppState.Instance.MeterViewModel.MetersLayoutChanged += metersBlock.OnUpdateMeterLayout;
+				metersBlock.MetersViewModel = AppState.Instance.MeterViewModel;
+				metersBlock.UserSettingsViewModel = AppState.Instance.UserSettingsViewModel;
+				metersBlock.TakeListViewModel = AppState.Instance.TakeListViewModel;
+				metersBlock.ConnectionViewModel = AppState.Instance.ConnectionViewModel;
+				metersBlock.TransportViewModel = AppState.Instance.TransportViewModel;
+				metersBlock.OnUpdateMeterLayout(this, new WingmanX.Models.Meters.MeterLayoutChangedEventArgs(true));
+
+				pager.Adapter = new PageAdapter(pager);
+				pager.PageSelected += (sender, e) => EnableShownPage();
+			}
 
 			transportFragment = ChildFragmentManager.FindFragmentByTag(transportFragTag) as TransportFragment;
 
@@ -36,10 +62,8 @@ namespace WingmanX.Droid
 		{
 			base.OnResume();
 
-			if (transportFragment != null)
-			{
-				transportFragment.DisablePage = false;
-			}
+			resumed = true;
+			EnableShownPage();
 			WingmanX.Models.AppState.Instance.MeterViewModel.isMetersVisible = true;
 		}
 
@@ -47,10 +71,8 @@ namespace WingmanX.Droid
 		{
 			base.OnPause();
 
-			if (transportFragment != null)
-			{
-				transportFragment.DisablePage = true;
-			}
+			resumed = false;
+			EnableShownPage();
 			WingmanX.Models.AppState.Instance.MeterViewModel.isMetersVisible = false;
 		}
 
@@ -58,6 +80,19 @@ namespace WingmanX.Droid
 		{
 			base.OnDestroyView();
 			transportFragment = null;
+
+			if (metersBlock != null)
+			{
+				AppState.Instance.MeterViewModel.MetersChanged -= metersBlock.OnUpdateMeters;
+				AppState.Instance.MeterViewModel.MetersLayoutChanged -= metersBlock.OnUpdateMeterLayout;
+				metersBlock.MetersViewModel = null;
+				metersBlock.UserSettingsViewModel = null;
+				metersBlock.TakeListViewModel = null;
+				metersBlock.ConnectionViewModel = null;
+				metersBlock.TransportViewModel = null;
+				metersBlock = null;
+			}
+			pager = null;
 		}
 
 		/// <summary>
@@ -65,10 +100,48 @@ namespace WingmanX.Droid
 		/// </summary>
 		public void ShowTransportPage()
 		{
-			if (ChildFragmentManager.BackStackEntryCount > 0)
+			if (pager != null)
 			{
-				ChildFragmentManager.PopBackStack();
+				pager.CurrentItem = 0;
 			}
+		}
+
+		/// <summary>
+		/// The page in view draws while the tab is resumed; the other page does not.
+		/// </summary>
+		private void EnableShownPage()
+		{
+			IDrawingDisableable[] pages = { transportFragment, metersBlock };
+			int shown = pager != null ? pager.CurrentItem : 0;
+
+			for (int i = 0; i < pages.Length; i++)
+			{
+				if (pages[i] != null)
+				{
+					pages[i].DisablePage = !resumed || i != shown;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The pages are the pager's own children: the transport page's container and the meters page.
+		/// </summary>
+		private class PageAdapter : PagerAdapter
+		{
+			private readonly ViewGroup pager;
+
+			public PageAdapter(ViewGroup pager)
+			{
+				this.pager = pager;
+			}
+
+			public override int Count => pager.ChildCount;
+
+			public override bool IsViewFromObject(View view, Java.Lang.Object @object) => view == @object;
+
+			public override Java.Lang.Object InstantiateItem(ViewGroup container, int position) => container.GetChildAt(position);
+
+			public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object) { }
 		}
 	}
 }

@@ -200,6 +200,12 @@ namespace WingmanX.Droid {
             // aapt resource value: 0x7F08012D
             public const int transport_page_container = 2131231021;
 
+            // aapt resource value: 0x7F08012E
+            public const int transport_meter_pager = 2131231022;
+
+            // aapt resource value: 0x7F08012F
+            public const int meters_page = 2131231023;
+
             private Id()
             {
             }
