@@ -12,7 +12,7 @@ namespace Launcher
     {
         const string Usage =
             "usage: dotnet run --project stubs/Launcher -- [--tablet] [--data DIR] --recorder SPEC [--recorder SPEC ...]\n" +
-            "commands (one a line): screen | tap X | type X text | pick X n | swipe X up|down | back | pause | resume | rotate | wait ms | quit\n" +
+            "commands (one a line): screen | draw X | tap X | type X text | pick X n | swipe X up|down | back | pause | resume | rotate | wait ms | quit\n" +
             "X is an id name (record_button) or a visible text; quote it if it has spaces (tap \"Take List\").";
 
         public static int Main(string[] args)
@@ -67,6 +67,7 @@ namespace Launcher
             switch (command)
             {
                 case "screen": Console.Write(host.Screen()); break;
+                case "draw": Console.Write(Draw(host, Target(rest))); break;
                 case "tap": host.Tap(Target(rest)); break;
                 case "type":
                     {
@@ -100,6 +101,21 @@ namespace Launcher
                 default: throw new ArgumentException("unknown command \"" + command + "\"\n" + Usage);
             }
         }
+
+        /// <summary>The last frame's drawing calls inside view X's bounds, relative to X, after a line with X's class and window
+        /// rectangle; a text with no id of its own stands for the view that holds it (a meter strip's arm label "1").</summary>
+        static string Draw(AndroidHost host, string x) => host.Run(() =>
+        {
+            var v = host.FindView(x) ?? throw new ArgumentException("no visible view \"" + x + "\"");
+            if (v.Id == Android.Views.View.NoId && v is Android.Widget.TextView && v.Parent is Android.Views.View holder) v = holder;
+            var at = new int[2];
+            v.GetLocationInWindow(at);
+            var text = v.GetType().Name + $" {at[0]},{at[1]},{at[0] + v.Width},{at[1] + v.Height}\n";
+            foreach (var op in host.LastFrame?.Ops ?? Array.Empty<Android.Graphics.Canvas.Op>())
+                if (op.Left >= at[0] && op.Top >= at[1] && op.Right <= at[0] + v.Width && op.Bottom <= at[1] + v.Height)
+                    text += "  " + (op with { Left = op.Left - at[0], Top = op.Top - at[1], Right = op.Right - at[0], Bottom = op.Bottom - at[1] }) + "\n";
+            return text;
+        });
 
         /// <summary>The first word of the line (or a "quoted" run), removed from it.</summary>
         static string Word(ref string line)
