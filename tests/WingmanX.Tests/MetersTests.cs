@@ -55,11 +55,11 @@ namespace WingmanX.Tests
         public void InputLevelLightsTheFirstInputStripAndTappingItsArmBoxArmsTheTrack()
         {
             var recorder = Recorder(14);
-            recorder.SetInputLevel(1, -6);   // 26 ticks down from +20 dB: 25 of 51 ticks lit
+            recorder.SetInputLevel(1, -6);   // 6 ticks down from 0 dBFS (a MixPre): 45 of 51 ticks lit
             using (var host = App.Start(true, recorder))
             {
                 host.WaitForScreen("connection_button [connection_green]");
-                Assert.True(host.WaitFor(() => host.Run(() => Strip(host, MeterType.InputMeters, 0)?.Meter.VU == 26), 15000), host.Screen());
+                Assert.True(host.WaitFor(() => host.Run(() => Strip(host, MeterType.InputMeters, 0)?.Meter.VU == 6), 15000), host.Screen());
 
                 // lit ticks: the part of the tick column that input 1's mask leaves open, against input 3 (silent, all masked)
                 Assert.True(host.WaitFor(() => host.Run(() =>
@@ -67,7 +67,7 @@ namespace WingmanX.Tests
                     var lit = Mask(host, Strip(host, MeterType.InputMeters, 0));
                     var dark = Mask(host, Strip(host, MeterType.InputMeters, 2));
                     return lit.Name != null && dark.Name != null
-                        && Math.Abs((dark.Bottom - lit.Bottom) / (dark.Bottom - dark.Top) * 51 - 25) < 1;
+                        && Math.Abs((dark.Bottom - lit.Bottom) / (dark.Bottom - dark.Top) * 51 - 45) < 1;
                 }), 15000));
 
                 host.Tap("1");

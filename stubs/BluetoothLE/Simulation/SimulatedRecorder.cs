@@ -648,7 +648,8 @@ namespace BluetoothLE.Simulation
                 int vu = MeterOff, peak = MeterOff, extra = 0;
                 if (enabled)
                 {
-                    vu = (int)Math.Max(0, Math.Min(MeterOff, Math.Round(20 - levels[i])));
+                    // ticks down from the model's top: 0 dBFS on a MixPre, +20 dB on the 6-series
+                    vu = (int)Math.Max(0, Math.Min(MeterOff, Math.Round((RecordDrive == DriveSD ? 0 : 20) - levels[i])));
                     if (vu <= peakVu[i] || now - peakAt[i] > PeakWindow) { peakVu[i] = vu; peakAt[i] = now; }
                     peak = peakVu[i];
                     extra = levels[i] >= 0 ? 0x80 : 0;

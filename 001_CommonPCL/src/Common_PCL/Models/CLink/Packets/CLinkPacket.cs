@@ -43,7 +43,8 @@
  *                        OpenReport [2] -> [2, size(4)]; ReadData [3, offset(4), count] -> [3, bytes]; CloseReport [4] -> ack
  *   GetMeters           [MeterType mask]                         -> [mask, then for each group in the mask, in the order inputs, outputs,
  *                                                                   returns, tracks, aux: 12 x (VU, Peak, Extra)]
- *                        VU and Peak count ticks down from the top of the meter (0 = +20, 50 = -30, 51 and above = nothing lit)
+ *                        VU and Peak count 1 dB ticks down from the top of the model's meter (0 = +20 dB on the 6-series,
+ *                        0 dBFS on a MixPre; 50 = -30 dB, -50 dBFS; 51 and above = nothing lit)
  */
 using System;
 using System.Collections.Generic;
