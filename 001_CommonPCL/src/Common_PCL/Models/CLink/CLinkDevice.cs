@@ -596,6 +596,7 @@ namespace WingmanX.Models.CLink
             {
                 if (p.Data.Length < 11) return;
                 DeviceMode = (DeviceMode)p.Data[0];
+                if (IsInMusicMode) GetSetting(CLSetting.PlaybackEnableBitmap);   // arms may have been read before the mode
                 EnabledFeatureGroups = (ModeEnabledFeatureGroups)p.Get16(1);
                 RecordFeaturesEnabled = (ModeEnabledRecordOptions)p.Get32(3);
                 ChannelFeaturesEnabled = (ModeEnabledChannelOptions)p.Get16(7);
