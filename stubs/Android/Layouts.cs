@@ -374,7 +374,6 @@ namespace Android.Support.V4.View
             get => adapter;
             set
             {
-                for (int i = 0; i < items.Count; i++) adapter.DestroyItem(this, i, items[i]);
                 items.Clear();
                 adapter = value;
                 current = 0;
@@ -437,6 +436,5 @@ namespace Android.Support.V4.View
         public abstract int Count { get; }
         public abstract bool IsViewFromObject(View view, Java.Lang.Object @object);
         public abstract Java.Lang.Object InstantiateItem(ViewGroup container, int position);
-        public abstract void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object);
     }
 }

@@ -140,8 +140,6 @@ namespace WingmanX.Droid
 			public override bool IsViewFromObject(View view, Java.Lang.Object @object) => view == @object;
 
 			public override Java.Lang.Object InstantiateItem(ViewGroup container, int position) => container.GetChildAt(position);
-
-			public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object) { }
 		}
 	}
 }
