@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
+using BluetoothLE.Core;
+using BluetoothLE.Core.Events;
 using BluetoothLE.Simulation;
 using WingmanX.Models;
 using WingmanX.ViewModels;
@@ -43,11 +47,11 @@ namespace WingmanX.Tests
             public void RedrawOnRotate() { }
         }
 
-        static AppState Start(UiThread ui, Screens screens)
+        static AppState Start(UiThread ui, Screens screens, IAdapter adapter = null)
         {
             return ui.Run(() =>
             {
-                var app = AppState.Create(screens, new BluetoothLE.Droid.Adapter(), screens, ui, screens);
+                var app = AppState.Create(screens, adapter ?? new BluetoothLE.Droid.Adapter(), screens, ui, screens);
                 app.InitConnection();
                 app.OpenConnection(true);
                 return app;
@@ -170,6 +174,54 @@ namespace WingmanX.Tests
                 Assert.True(ui.WaitFor(() => statuses.Contains(ConnectionStatus.Scanning)));
                 Assert.Equal(ConnectionStatus.NoDevice, statuses[0]);
                 Assert.Null(ui.Run(() => app.ConnectionViewModel.DeviceInfo));
+            }
+        }
+
+        // a device in range that is not a recorder of this app's kind
+        class OtherDevice : IDevice
+        {
+            public Guid Id { get; } = Guid.NewGuid();
+            public string Name => "other";
+            public event EventHandler<ServiceDiscoveredEventArgs> ServiceDiscovered;
+            public void DiscoverServices() { }
+            public void Disconnect() { }
+        }
+
+        [Fact]
+        public void AdvertWithShortDeviceInfoIsNotListed()
+        {
+            using (var ui = new UiThread())
+            {
+                var adapter = new BluetoothLE.Droid.Adapter();
+                var screens = new Screens();
+                Start(ui, screens, adapter);
+                var discovered = (EventHandler<DeviceDiscoveredEventArgs>)typeof(BluetoothLE.Droid.Adapter)
+                    .GetField("DeviceDiscovered", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(adapter);
+                var advert = new Advertisement(new Dictionary<string, byte[]> { { "180a", new byte[] { 14, 4 } } });
+
+                ui.Run(() => discovered(adapter, new DeviceDiscoveredEventArgs { Device = new OtherDevice(), AdvertisementData = advert }));
+                Assert.Empty(ui.Run(() => screens.AvailableDevices));
+            }
+        }
+
+        [Fact]
+        public void PickingASecondUnseenRecorderWhileWaitingForTheFirstTimesOutForTheSecond()
+        {
+            using (var ui = new UiThread())
+            {
+                var screens = new Screens();
+                Start(ui, screens);
+                var first = new DeviceInfo(Guid.NewGuid(), "gone 1") { ProductID = ProductID.MixPre6 };
+                var second = new DeviceInfo(Guid.NewGuid(), "gone 2") { ProductID = ProductID.MixPre6 };
+
+                ui.Run(() => DeviceConnection.Instance.ConnectToDevice(first));
+                Thread.Sleep(1500);
+                ui.Run(() => DeviceConnection.Instance.ConnectToDevice(second));
+                Thread.Sleep(2300);
+                Assert.Empty(ui.Run(() => screens.Completed));   // the first wait gave way to the second
+
+                Assert.True(ui.WaitFor(() => screens.Completed.Count > 0, 5000));
+                Assert.Equal(new[] { false }, ui.Run(() => screens.Completed));
             }
         }
     }

@@ -74,10 +74,9 @@ namespace WingmanX.Tests
             var requests = 0;
             while (info.serviceUpdates()) requests++;
 
-            Assert.Equal(24, requests);   // every bit of the three init flag bytes, one at a time
-            Assert.Equal(new[] { CLSetting.RecordTrackArms, CLSetting.MeterBallistics, CLSetting.PeakHold, CLSetting.SampleRate,
-                CLSetting.BitDepth, CLSetting.InputEnableBitmap, CLSetting.TimecodeFrameRate, CLSetting.TimecodeMode,
-                CLSetting.AutoMixerMode, CLSetting.AutoMixerEnables, CLSetting.AutoMixerAttenuation }, link.SettingsAsked());
+            Assert.Equal(10, requests);   // every init flag bit that a MixPre supports, one at a time
+            Assert.Equal(new[] { CLSetting.RecordTrackArms, CLSetting.MeterBallistics, CLSetting.PeakHold,
+                CLSetting.InputEnableBitmap, CLSetting.TimecodeFrameRate, CLSetting.TimecodeMode }, link.SettingsAsked());
             Assert.Contains(link.Sent, p => p.Command == CLinkCommand.GetUnitMode);
             Assert.Contains(link.Sent, p => p.Command == CLinkCommand.GetDynSettingsList);
             Assert.False(info.serviceUpdates());

@@ -119,6 +119,9 @@ namespace WingmanX.Tests
                     host.Swipe("metersBlock", true);
                     Assert.DoesNotContain(Page(host), seen);
                     seen.Add(Page(host));
+                    // return meters come in stereo pairs: the even one linked to its right, the odd one to its left
+                    Assert.All(host.Run(() => Strips(host.Activity.Window.DecorView).Where(s => s.isValid && s.Meter.Type == MeterType.ReternMeters).ToList()),
+                        s => Assert.Equal((s.Meter.index % 2 == 1, s.Meter.index % 2 == 0), (s.Meter.LinkedLeft, s.Meter.LinkedRight)));
                 }
                 host.Swipe("metersBlock", true);
                 Assert.Equal(seen[0], Page(host));

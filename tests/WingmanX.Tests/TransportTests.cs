@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
 using System.Text.RegularExpressions;
 using BluetoothLE.Simulation;
 using WingmanX.Models;
@@ -8,6 +12,21 @@ namespace WingmanX.Tests
     // the transport page (TransportFragment) driven through MainActivity in the host, against a simulated recorder
     public class TransportTests
     {
+        [Fact]
+        public void BlinkTimerStoppedAndStartedWithinAnIntervalTicksOncePerInterval()
+        {
+            using (var ui = new UiThread())
+            {
+                var clock = Stopwatch.StartNew();
+                var ticks = new List<long>();
+                var timer = new WingmanX.Models.Timers.Timer(TimeSpan.FromMilliseconds(200), () => ticks.Add(clock.ElapsedMilliseconds));
+                ui.Run(() => { timer.Start(); timer.Stop(); timer.Start(); });
+                Assert.True(ui.WaitFor(() => ticks.Count >= 4, 5000));
+                ui.Run(() => timer.Stop());
+                Assert.All(ui.Run(() => ticks.Zip(ticks.Skip(1), (a, b) => b - a).ToList()), gap => Assert.True(gap >= 100, gap + " ms between ticks"));
+            }
+        }
+
         [Fact]
         public void RecordAndStopFromTheTransportPage()
         {

@@ -180,14 +180,14 @@ namespace WingmanX.Models
 
         private async void WaitForMissingDevice()
         {
-            MissingDeviceFoundCancelationToken = new CancellationTokenSource();
-            var cancellationToken = MissingDeviceFoundCancelationToken.Token;
+            var tokenSource = MissingDeviceFoundCancelationToken = new CancellationTokenSource();
+            var cancellationToken = tokenSource.Token;
             FoundMissingDeviceEvent.Reset();
             Action FoundMissingDeviceAction = () =>
             {
                 FoundMissingDeviceEvent.Wait(Timeout.Infinite, cancellationToken);
             };
-            MissingDeviceFoundCancelationToken.CancelAfter(TimeSpan.FromSeconds(3));
+            tokenSource.CancelAfter(TimeSpan.FromSeconds(3));
             try
             {
                 await Task.Run(FoundMissingDeviceAction, cancellationToken);
@@ -195,9 +195,10 @@ namespace WingmanX.Models
             catch (OperationCanceledException) { /* canceled by the timeout, the flag below tells what happened */ }
             finally
             {
-                missingDeviceWaitPeriodTimedOut = cancellationToken.IsCancellationRequested && !FoundMissingDeviceEvent.IsSet;
-                MissingDeviceFoundCancelationToken.Dispose();
-                MissingDeviceFoundCancelationToken = null;
+                // a wait that a newer one replaced reports nothing: the newer wait reports for the device now picked
+                missingDeviceWaitPeriodTimedOut = cancellationToken.IsCancellationRequested && !FoundMissingDeviceEvent.IsSet && MissingDeviceFoundCancelationToken == tokenSource;
+                tokenSource.Dispose();
+                if (MissingDeviceFoundCancelationToken == tokenSource) MissingDeviceFoundCancelationToken = null;
             }
             if (missingDeviceWaitPeriodTimedOut)
             {
@@ -268,7 +269,7 @@ namespace WingmanX.Models
                     if (!foundData) foundData = serviceData.TryGetValue(FullDeviceInfoServiceUuid.ToLower(), out data);
                     if (foundData)
                     {
-                        if (data != null)
+                        if (data != null && data.Length >= 3)
                         {
                             deviceInfo.ProductID = (ProductID)data[0];
                             deviceInfo.SetDeviceFirmwareVersion(data[1], data[2]);
@@ -314,7 +315,7 @@ namespace WingmanX.Models
             if (DiscoveredDevices.TryGetValue(id, out DeviceInfo foundDevice))
             {
                 var now = DateTime.Now;
-                foundDevice.LastSeen = now;
+                if (refreshLastSeen) foundDevice.LastSeen = now;
                 if (!foundDevice.CheckingForStale)
                 {
                     foundDevice.CheckingForStale = true;

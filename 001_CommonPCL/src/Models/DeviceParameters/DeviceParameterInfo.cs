@@ -84,17 +84,17 @@ namespace WingmanX.Models.DeviceParameters
         /// </summary>
         /// <returns>returns true if there are requests pending</returns>
         public bool serviceUpdates() {
-            byte mask = GetSingleUpdateMask((byte)(changes.pFlags.flags1 | initFlags.flags1));
+            byte mask = GetSingleUpdateMask((byte)(changes.pFlags.flags1 | (initFlags.flags1 & productSupportedFlags.flags1)));
             if (mask != 0) {
                 ParameterFlags1Update(mask);
                 return true;
             }
-            mask = GetSingleUpdateMask((byte)(changes.pFlags.flags2 | initFlags.flags2));
+            mask = GetSingleUpdateMask((byte)(changes.pFlags.flags2 | (initFlags.flags2 & productSupportedFlags.flags2)));
             if (mask != 0) {
                 ParameterFlags2Update(mask);
                 return true;
             }
-            mask = GetSingleUpdateMask((byte)(changes.pFlags.flags3 | initFlags.flags3));
+            mask = GetSingleUpdateMask((byte)(changes.pFlags.flags3 | (initFlags.flags3 & productSupportedFlags.flags3)));
             if (mask != 0) {
                 ParameterFlags3Update(mask);
                 return true;

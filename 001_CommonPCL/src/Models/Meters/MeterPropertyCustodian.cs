@@ -45,6 +45,8 @@ namespace WingmanX.Models.Meters
                 {
                     if (_connection.DeviceInfo.ProductID == ProductID.MIX688)
                         _meters.OutputMeters[i].DispExtras = MeterSpecialDisplayInfo.BLUE_METER;
+                    else
+                        _meters.OutputMeters[i].DispExtras &= ~MeterSpecialDisplayInfo.BLUE_METER;
                     _meters.OutputMeters[i].Armable =
                         _meters.OutputMeters[i].Nameable = _connection.DeviceInfo.ProductID != ProductID.MIX688 && i < 4;
                 }

@@ -8,6 +8,7 @@ namespace WingmanX.Models.Timers {
         TimeSpan interval;
         Action tick;
         bool runOnce;
+        int run = 0;    // each Start begins a new run; a loop from an earlier run ends
 
         public Timer(TimeSpan interval, Action tick, bool runOnce = false) {
             this.interval = interval;
@@ -18,7 +19,7 @@ namespace WingmanX.Models.Timers {
         public Timer Start() {
             if(!timerRunning) {
                 timerRunning = true;
-                _ = runTimer();
+                _ = runTimer(++run);
             }
             return this;
         }
@@ -27,10 +28,10 @@ namespace WingmanX.Models.Timers {
             timerRunning = false;
         }
 
-        private async Task runTimer() {
-            while (timerRunning) {
+        private async Task runTimer(int thisRun) {
+            while (timerRunning && thisRun == run) {
                 await Task.Delay(interval);
-                if(timerRunning) {
+                if(timerRunning && thisRun == run) {
                     tick();
                     if (runOnce) Stop();
                 }

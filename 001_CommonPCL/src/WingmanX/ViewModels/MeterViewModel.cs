@@ -118,8 +118,8 @@ namespace WingmanX.ViewModels
 					DispExtras = MeterSpecialDisplayInfo.DARK_TRACK_NAME_TEXT,  //Cannot change the name of a Return Meter
 					Enabled = true,
 					Armable = false,
-					LinkedLeft = (i & 0) != 0,
-					LinkedRight = (i & 0) == 0
+					LinkedLeft = (i & 1) != 0,
+					LinkedRight = (i & 1) == 0
 				};
 				_meters.TrackMeters[i] = new Meter()
 				{
