@@ -41,6 +41,27 @@ namespace WingmanX.Tests
         }
 
         [Fact]
+        public void EditsOfATakeThatTheRecorderDeletedAreDropped()
+        {
+            var recorder = new SimulatedRecorder(12, "TL4");
+            recorder.AddTake("A1", "1");
+            var last = recorder.AddTake("B2", "1");
+            using (var host = App.Start(false, recorder))
+            {
+                OpenTakeList(host, "B2T1.WAV");
+                host.Tap("B2T1.WAV");
+                host.WaitForScreen("UnfocusableEditText \"B2\"");
+
+                Assert.True(recorder.FalseTake(last));
+                Assert.True(host.WaitFor(() => host.Run(() => WingmanX.Models.AppState.Instance.TakeListViewModel.TakeList.GetTakeByHandle(last)) == null, 10000));
+                host.Type("Scene:", "Z9");
+                host.Type("Take:", "5");
+                host.Type("Notes:", "late");
+                Assert.Equal(new[] { "A1" }, recorder.Takes.Select(t => t.Scene));
+            }
+        }
+
+        [Fact]
         public void TrackRowsFollowTheTakeBitmapAndTheModelsBitmapForTheNextTake()
         {
             var recorder = new SimulatedRecorder(14, "TL2");

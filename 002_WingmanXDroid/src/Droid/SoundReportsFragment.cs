@@ -545,8 +545,8 @@ namespace WingmanX.Droid
                             EditText edit = new SoundReportTextEdit(this.soundTable.Context, (SoundReportFields)(i + 4), this.soundReportsViewModel, this.updateSettingFromEditText, Android.Text.InputTypes.TextVariationWebEmailAddress);
                             if (savedState != null)
                                 edit.Text = savedState.GetString((i + 4).ToString(), string.Empty);
-
-                            edit.Text = this.soundReportsViewModel.dynSettingsList.GetDynStringListbyID((CLSettingsListID)(i + 4)).selectedStringOnDevice;
+                            else
+                                edit.Text = this.soundReportsViewModel.dynSettingsList.GetDynStringListbyID((CLSettingsListID)(i + 4)).selectedStringOnDevice;
                             row.AddView(edit, new TableRow.LayoutParams(0, ViewGroup.LayoutParams.MatchParent, colWeight));
                         }
                         break;

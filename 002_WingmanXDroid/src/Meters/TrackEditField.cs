@@ -131,7 +131,7 @@ namespace WingmanX.Droid.Meters
 
 
 			armLabel.Measure(MeasureSpec.MakeMeasureSpec(bounds.EnableBounds.Width(), MeasureSpecMode.Exactly),
-				         MeasureSpec.MakeMeasureSpec(bounds.MeterBounds.Height(), MeasureSpecMode.Exactly));
+				         MeasureSpec.MakeMeasureSpec(bounds.EnableBounds.Height(), MeasureSpecMode.Exactly));
 			armLabel.SetText(Meter.ShortLabel, TextView.BufferType.Normal);
 			armLabel.Layout(bounds.EnableBounds.Left, bounds.EnableBounds.Top, bounds.EnableBounds.Right, bounds.EnableBounds.Bottom);
 			armLabel.SetTextSize(ComplexUnitType.Px, (float)(0.50f * Math.Min(armLabel.Width, armLabel.Height)));

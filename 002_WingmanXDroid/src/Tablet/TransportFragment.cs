@@ -308,7 +308,7 @@ namespace WingmanX.Droid
                 currentSceneLabel.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
                 currentSceneField.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
                 currentNotesField.Visibility = notesEnabled ? ViewStates.Visible : showAllFields;
-                currentNotesLabel.Visibility = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.NotesVisible) ? ViewStates.Visible : ViewStates.Gone;
+                currentNotesLabel.Visibility = notesEnabled ? ViewStates.Visible : showAllFields;
 
                 nextSceneLabel.Text = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.SceneTakeLabels) ? "SCENE" : "NAME";
                 nextTakeLabel.Text = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.SceneTakeLabels) ? "TAKE" : "NUMBER";
@@ -319,7 +319,7 @@ namespace WingmanX.Droid
                 nextSceneLabel.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
                 nextSceneField.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
                 nextNotesField.Visibility = notesEnabled ? ViewStates.Visible : showAllFields;
-                nextNotesLabel.Visibility = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.NotesVisible) ? ViewStates.Visible : ViewStates.Gone;
+                nextNotesLabel.Visibility = notesEnabled ? ViewStates.Visible : showAllFields;
             }
             updateTransportModeImage();
             UpdateTimecodeText();

@@ -183,6 +183,8 @@ namespace WingmanX.Droid.DeviceList
 
                 Adapter = new DeviceListAdapter(Activity, this);
 
+                Dialog.Dismiss();
+                Dialog.Dispose();
                 Dialog = new DeviceListDialog(Activity, this);
                 Dialog.Adapter = Adapter;
 

@@ -16,7 +16,8 @@ namespace WingmanX.Droid.Meters
 {
     public class ChannelStrip : ViewGroup
     {
-        public Color enableTextColor { get; set; } = Color.White;
+        private Color _enableTextColor = Color.White;
+        public Color enableTextColor { get => _enableTextColor; set { _enableTextColor = value; enableButton?.SetTextColor(value); } }
 
         public MeterBallistics ballistic = MeterBallistics.PeakVU;
         private int peakOnlyDecayTimer;
@@ -72,6 +73,8 @@ namespace WingmanX.Droid.Meters
             {
                 if (!value && trackNameLabel != null)
                     RemoveView(trackNameLabel);
+                else if (value && trackNameLabel != null && trackNameLabel.Parent == null)
+                    AddView(trackNameLabel);
                 _tnv = value;
             }
         }
@@ -181,8 +184,10 @@ namespace WingmanX.Droid.Meters
             {
                 trackNameLabel.SetText("", TextView.BufferType.Normal);
             }
-
-            trackNameLabel.SetText(" " + Meter.TrackName, TextView.BufferType.Normal);
+            else
+            {
+                trackNameLabel.SetText(" " + Meter.TrackName, TextView.BufferType.Normal);
+            }
 
             trackNameLabel.SetTextColor(Meter.DispExtras.HasFlag(MeterSpecialDisplayInfo.DARK_TRACK_NAME_TEXT)
                 ? darkenedTrackNameColor
@@ -235,7 +240,7 @@ namespace WingmanX.Droid.Meters
             if (Meter == null)
                 return;
 
-            if (Meter.Linked != linked || trackNameLabel.Text.TrimStart(' ') != Meter.TrackName)
+            if ((Meter.Linked != linked || trackNameLabel.Text.TrimStart(' ') != Meter.TrackName) && trackNameVisible && !bounds.TickDrawBounds.IsEmpty)
             {
                 trackNameLabel.SetText(" " + Meter.TrackName, TextView.BufferType.Normal);
                 linked = Meter.Linked;

@@ -48,7 +48,6 @@ namespace WingmanX.Droid.SoundReports
         {
             base.OnDetachedFromWindow();
             EditorAction -= OnEditorAction;
-            updateSetting = null;
         }
 
         void OnEditorAction(object sender, TextView.EditorActionEventArgs e)

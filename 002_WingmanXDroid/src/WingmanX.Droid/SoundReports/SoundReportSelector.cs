@@ -47,7 +47,6 @@ namespace WingmanX.Droid.SoundReports
             base.OnDetachedFromWindow();
             ItemSelected -= OnItemSelected;
             Touch -= OnTouch;
-            updateSetting = null;
         }
 
         // Coordinate selections with touching so the app isn't updating the device as a result

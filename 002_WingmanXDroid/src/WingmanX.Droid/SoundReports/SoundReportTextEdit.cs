@@ -77,15 +77,15 @@ namespace WingmanX.Droid.SoundReports
             base.OnDetachedFromWindow();
             EditorAction -= OnEditorAction;
             FocusChange -= OnFocusChange;
-            doneAction = null;
-            setting = null;
         }
 
         void OnEditorAction(object sender, Android.Widget.TextView.EditorActionEventArgs e)
         {
             if (e.ActionId == ImeAction.Done && doneAction != null && setting != null)
             {
+                saveWhenFocusChanges = false;
                 doneAction((CLSettingsListID)field, (byte)setting.selectedIndexOnDevice, Text, this);
+                RestoreValue = Text;
                 ClearFocus();
             }
         }

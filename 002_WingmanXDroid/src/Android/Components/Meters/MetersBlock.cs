@@ -403,6 +403,7 @@ namespace WingmanX.Droid.Meters
 
             if (HorizontalChannelStripBackgroundBitmap == null || updateMeterBackground)
             {
+                HorizontalChannelStripBackgroundBitmap?.Dispose();
                 HorizontalChannelStripBackgroundBitmap = BoundsCalculators.CreateChannelStripBackgroundBitmap(_HorizontalBackgroundBitmapBounds,
                                                                                                               new Rect(0, 0, horizontalSidesDbLabelWidth, stripHeight),
                                                                                                               false,
@@ -470,7 +471,7 @@ namespace WingmanX.Droid.Meters
 
             // strip width
             int stripWidth = numVerticalStrips == 0 ? 0 : stripArea.Width() / numVerticalStrips;
-            int stripHeight = Math.Min(stripWidth, MetersBlockConstants.HorzMeterMaxHeight);
+            int stripHeight = numVerticalStrips == 0 ? MetersBlockConstants.HorzMeterMaxHeight : Math.Min(stripWidth, MetersBlockConstants.HorzMeterMaxHeight);
 
             // leftover space at the bottom to be consumed by db labels and the bottom of leftover vertical meters
             int wallsHeight = (stripArea.Height() - (numHorizontalStrips * stripHeight));
@@ -538,6 +539,7 @@ namespace WingmanX.Droid.Meters
             {
                 if (HorizontalChannelStripBackgroundBitmap == null || updateMeterBackground)
                 {
+                    HorizontalChannelStripBackgroundBitmap?.Dispose();
                     HorizontalChannelStripBackgroundBitmap = BoundsCalculators.CreateChannelStripBackgroundBitmap(_HorizontalBackgroundBitmapBounds,
                                                                                                                   new Rect(0, 0, horizontalSidesDbLabelWidth, stripHeight),
                                                                                                                   false,
@@ -570,6 +572,7 @@ namespace WingmanX.Droid.Meters
             // vertical strips
             if (VerticalChannelStripBackgroundBitmap == null || updateMeterBackground)
             {
+                VerticalChannelStripBackgroundBitmap?.Dispose();
                 VerticalChannelStripBackgroundBitmap = BoundsCalculators.CreateChannelStripBackgroundBitmap(_VerticalBackgroundBitmapBounds,
                                                                                                             new Rect(0, 0, stripWidth, wallsHeight),
                                                                                                             true,

@@ -49,9 +49,25 @@ namespace WingmanX.Droid.TakeList
             disconnectViewModels();
         }
 
+        public override void OnResume()
+        {
+            base.OnResume();
+            connectViewModels();
+        }
+
+        public override void OnSaveInstanceState(Bundle outState)
+        {
+            base.OnSaveInstanceState(outState);
+            outState.PutInt("takeHandle", (int)currentlySelectedTakeHandle);
+        }
+
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             base.OnCreateView(inflater, container, savedInstanceState);
+            if (savedInstanceState != null)
+            {
+                currentlySelectedTakeHandle = (uint)savedInstanceState.GetInt("takeHandle");
+            }
 
             //Inflate our view
             View view = inflater.Inflate(Resource.Layout.take_entry_fragment, container, false);
@@ -311,7 +327,7 @@ namespace WingmanX.Droid.TakeList
             }
             else if (take.IsNextTake)
             {
-                if (!isConncted)
+                if (!isConncted || ConnectionViewModel.DeviceInfo == null)
                 {
                     return;
                 } 
@@ -374,7 +390,7 @@ namespace WingmanX.Droid.TakeList
 
         private void sceneEdited(string scene, int index)
         {
-            if (TakeListViewModel == null)
+            if (TakeListViewModel?.TakeList?.GetTakeByHandle(currentlySelectedTakeHandle) == null)
             {
                 return;
             }
@@ -383,7 +399,7 @@ namespace WingmanX.Droid.TakeList
 
         private void notesEdited(string notes, int index)
         {
-            if (TakeListViewModel == null)
+            if (TakeListViewModel?.TakeList?.GetTakeByHandle(currentlySelectedTakeHandle) == null)
             {
                 return;
             }
@@ -392,7 +408,7 @@ namespace WingmanX.Droid.TakeList
 
         private void numberEdited(string number, int index)
         {
-            if (takeListViewModel == null)
+            if (TakeListViewModel?.TakeList?.GetTakeByHandle(currentlySelectedTakeHandle) == null)
             {
                 return;
             }
@@ -410,7 +426,7 @@ namespace WingmanX.Droid.TakeList
 
         private void trackEdited(string name, int index)
         {
-            if (TakeListViewModel == null)
+            if (TakeListViewModel?.TakeList?.GetTakeByHandle(currentlySelectedTakeHandle) == null)
             {
                 return;
             }
@@ -419,6 +435,10 @@ namespace WingmanX.Droid.TakeList
 
         private void circledEdited(bool value)
         {
+            if (TakeListViewModel?.TakeList?.GetTakeByHandle(currentlySelectedTakeHandle) == null)
+            {
+                return;
+            }
             TakeListViewModel.TakeList.GetTakeByHandle(currentlySelectedTakeHandle).Circled = value;
         }
         private void SetStateOfTextFields()

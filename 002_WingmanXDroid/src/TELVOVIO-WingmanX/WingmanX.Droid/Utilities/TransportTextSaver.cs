@@ -115,6 +115,7 @@ namespace WingmanX.Droid.Utilities
         private void OnEditorAction(object sender, TextView.EditorActionEventArgs e)
         {
             if (e.ActionId != ImeAction.Done) return;
+            saveWhenFocusChanges = false;
             Take nextTake    = TakeListViewModel?.TakeList?.NextTake();
             Take currentTake = TakeListViewModel?.TakeList?.CurrentTake();
 
@@ -184,7 +185,7 @@ namespace WingmanX.Droid.Utilities
 
             if (e.takeParameter == CLTakeParameter.FileName && currentTake != null && currentTake.TakeHandle == e.takeHandle)
             {
-                currentFileName.Text = currentTake.Filename;
+                if (currentFileName != null) currentFileName.Text = currentTake.Filename;
                 EnableTakeTextUI();
             }
 
@@ -265,7 +266,7 @@ namespace WingmanX.Droid.Utilities
                 nextTake = TakeListViewModel.TakeList.NextTake();
             }
 
-            if (currentTake != null)
+            if (currentTake != null && currentFileName != null)
             {
                 currentFileName.Text = currentTake.Filename;
             }
@@ -295,7 +296,7 @@ namespace WingmanX.Droid.Utilities
 
         internal void ClearTakeTextUI()
         {
-            currentFileName.Text = string.Empty;
+            if (currentFileName != null) currentFileName.Text = string.Empty;
 
             if (!ValidTakeFields) return;
 
@@ -363,7 +364,7 @@ namespace WingmanX.Droid.Utilities
             get => _takeListViewModel;
             set
             {
-                if (_takeListViewModel != null && _takeListViewModel != value)
+                if (_takeListViewModel != null)
                 {
                     // unsubscribe to events on old view model
                     _takeListViewModel.TakeParameterChanged -= OnTakeParameterChanged;

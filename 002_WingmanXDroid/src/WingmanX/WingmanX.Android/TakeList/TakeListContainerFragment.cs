@@ -211,7 +211,7 @@ namespace WingmanX.Droid
 			get { return _takeentryfragment; }
 			set
 			{
-				if (_takeentryfragment != null)
+				if (_takeentryfragment != null && _takeentryfragment != value)
 					_takeentryfragment.Dispose();
 				_takeentryfragment = value;
 			}
