@@ -277,8 +277,7 @@ namespace WingmanX.Models
                             for (var i = 3; i < 15; i++)
                             {
                                 if (i >= data.Length || data[i] == 0) break;
-                                var b = (Char)data[i];
-                                sb.Append(b);
+                                sb.Append((Char)data[i]);
                             }
                             deviceInfo.SerialNumber = sb.ToString();
                             didUpdate = true;
@@ -314,8 +313,7 @@ namespace WingmanX.Models
         {
             if (DiscoveredDevices.TryGetValue(id, out DeviceInfo foundDevice))
             {
-                var now = DateTime.Now;
-                if (refreshLastSeen) foundDevice.LastSeen = now;
+                if (refreshLastSeen) foundDevice.LastSeen = DateTime.Now;
                 if (!foundDevice.CheckingForStale)
                 {
                     foundDevice.CheckingForStale = true;
@@ -338,32 +336,32 @@ namespace WingmanX.Models
         void OnDeviceDiscovered(object sender, DeviceDiscoveredEventArgs e)
         {
             var id = e.Device.Id;
-            if (!DiscoveredDevices.TryGetValue(id, out DeviceInfo DeviceInfo))
+            if (!DiscoveredDevices.TryGetValue(id, out DeviceInfo deviceInfo))
             {
-                DeviceInfo = new DeviceInfo(id, e.Device.Name);
-                DiscoveredDevices[id] = DeviceInfo;
+                deviceInfo = new DeviceInfo(id, e.Device.Name);
+                DiscoveredDevices[id] = deviceInfo;
             }
-            StartTimeout(DeviceInfo.BTDeviceID, true);
-            var updated = UpdateDeviceInfoFromAdvertisement(e.AdvertisementData, DeviceInfo);
-            if (updated) AddToViewModelList(DeviceInfo, true);
+            StartTimeout(deviceInfo.BTDeviceID, true);
+            var updated = UpdateDeviceInfoFromAdvertisement(e.AdvertisementData, deviceInfo);
+            if (updated) AddToViewModelList(deviceInfo, true);
 
-            if (DeviceInfo.AdvertisementEquals(DeviceToConnectTo))
+            if (deviceInfo.AdvertisementEquals(DeviceToConnectTo))
             {
-                ConnectToDevice(DeviceInfo);
+                ConnectToDevice(deviceInfo);
                 DeviceToConnectTo = null;
             }
-            else if (DeviceInfo.AdvertisementEquals(DeviceToID)) ConnectToDevice(DeviceInfo);
-            else if (AutoConnect && (DeviceInfo.SeenBefore || updated) && DeviceInfo.AdvertisementEquals(LastDevice)) ConnectToDevice(DeviceInfo);
-            DeviceInfo.SeenBefore = true;
+            else if (deviceInfo.AdvertisementEquals(DeviceToID)) ConnectToDevice(deviceInfo);
+            else if (AutoConnect && (deviceInfo.SeenBefore || updated) && deviceInfo.AdvertisementEquals(LastDevice)) ConnectToDevice(deviceInfo);
+            deviceInfo.SeenBefore = true;
         }
 
         void OnDeviceConnected(object sender, DeviceConnectionEventArgs e)
         {
             var id = e.Device.Id;
-            if (DiscoveredDevices.TryGetValue(id, out DeviceInfo DeviceInfo))
+            if (DiscoveredDevices.TryGetValue(id, out DeviceInfo deviceInfo))
             {
                 ScanForDeviceToConnectToStarted = null;
-                this.DeviceInfo = DeviceInfo;
+                this.DeviceInfo = deviceInfo;
                 if (DeviceToID != null) ConnectionViewModel.ConnectionStatus = ConnectionStatus.IdentifyingDevice;
                 else
                 {
@@ -402,8 +400,7 @@ namespace WingmanX.Models
             {
                 ConnectionViewModel.DeviceInfo = null;
                 ConnectionViewModel.ConnectionStatus = ConnectionStatus.NoDevice;
-                var isEnabled = BTAdapter.IsEnabled;
-                ConnectionViewModel.DeviceDidDisconnect(isEnabled);
+                ConnectionViewModel.DeviceDidDisconnect(BTAdapter.IsEnabled);
             }
             DeviceToConnectTo = null;
             DeviceToID = null;
@@ -413,10 +410,10 @@ namespace WingmanX.Models
         void OnDeviceDisconnected(object sender, DeviceConnectionEventArgs e)
         {
             var id = e.Device.Id;
-            if (DiscoveredDevices.TryGetValue(id, out DeviceInfo DeviceInfo))
+            if (DiscoveredDevices.TryGetValue(id, out DeviceInfo deviceInfo))
             {
-                DisconnectedDevices[id] = DeviceInfo;
-                if (DeviceInfo.AdvertisementEquals(this.DeviceInfo)) HandleDisconnect();
+                DisconnectedDevices[id] = deviceInfo;
+                if (deviceInfo.AdvertisementEquals(this.DeviceInfo)) HandleDisconnect();
             }
         }
 
@@ -473,16 +470,14 @@ namespace WingmanX.Models
 
         private void ResetViewModelList(int deviceCount, bool refreshUI)
         {
-            var count = DiscoveredDevices.Count;
-            DeviceListViewModel.AvailableDevices = new List<DeviceInfo>(count);
+            DeviceListViewModel.AvailableDevices = new List<DeviceInfo>(DiscoveredDevices.Count);
             if (refreshUI) DeviceListViewModel.RefreshUI();
         }
 
         private IList<DeviceInfo> SortViewModelList(IList<DeviceInfo> deviceList)
         {
             // the last device first, then by serial number
-            deviceList = deviceList.OrderBy(device => !device.AdvertisementEquals(LastDevice)).ThenBy(device => device.SerialNumber).ToList();
-            return deviceList;
+            return deviceList.OrderBy(device => !device.AdvertisementEquals(LastDevice)).ThenBy(device => device.SerialNumber).ToList();
         }
 
         private void AddToViewModelList(DeviceInfo device, bool refreshUI)

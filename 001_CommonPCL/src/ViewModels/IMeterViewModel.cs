@@ -12,7 +12,7 @@ namespace WingmanX.ViewModels
         void DecrementMeterPageInView();
         bool isMetersVisible { get; set; }
         void ToggleTrackArm(MeterType type, int meterIndex, bool isLinked);
-        void EditChannelStripName(IMeter m, string name);
+        void EditChannelStripName(IMeter meter, string name);
 
         void TriggerMetersChangedEvent();
         // If clearPeaks is true, all Meter Peak values will be zeroed before event firing.

@@ -66,14 +66,14 @@ namespace WingmanX.ViewModels
          *   Additionally, a User can also change to display Aux instead of Input meters when in vertical. On MIX664 and MIX633 products, 
          *   the Aux meters do exist in vertical layout, but should not be shown in ambisonic mode
 		 */
-        public MeterViewModel(IMeterAggregate m, IConnectionViewModel c, ICLinkCommands p, ITransportViewModel t, IUserSettingsViewModel s, ITakeListViewModel tl)
+        public MeterViewModel(IMeterAggregate meters, IConnectionViewModel connection, ICLinkCommands packetSender, ITransportViewModel transport, IUserSettingsViewModel settings, ITakeListViewModel takeList)
 		{
-			_meters = m;
-			_connection = c;
-			_packetSender = p;
-			_transport = t;
-			_settings = s;
-			_takeList = tl;
+			_meters = meters;
+			_connection = connection;
+			_packetSender = packetSender;
+			_transport = transport;
+			_settings = settings;
+			_takeList = takeList;
 			_connection.ConnectionStatusChanged += ResetMeterDisplaysOnConnection;
 			_connection.DeviceInfoChanged += ManageCL12Meters;
 			_meters.MetersChanged += (sender, e) => TriggerMetersChangedEvent();           
@@ -106,8 +106,7 @@ namespace WingmanX.ViewModels
 				};
 				if(!_meters.OutputMeters[i].Nameable)
 				{
-					MeterSpecialDisplayInfo darkNameFlag = (MeterSpecialDisplayInfo.DARK_TRACK_NAME_TEXT);
-					_meters.OutputMeters[i].DispExtras |= darkNameFlag;
+					_meters.OutputMeters[i].DispExtras |= MeterSpecialDisplayInfo.DARK_TRACK_NAME_TEXT;
 				}
 				_meters.ReturnMeters[i] = new Meter()
 				{
@@ -201,7 +200,7 @@ namespace WingmanX.ViewModels
             _packetSender.SetSetting(CLSetting.RecordTrackArms, newTracks);
         }//<* ToggleTrackArm */
 
-		public void EditChannelStripName(IMeter m, string name)
+		public void EditChannelStripName(IMeter meter, string name)
 		{
 			if (_connection.ConnectionStatus != ConnectionStatus.Connected)
 				return;
@@ -209,14 +208,14 @@ namespace WingmanX.ViewModels
 			if (!_takeList.TakeList.NextTake().IsHandleValid) 
      			return;
 
-			if (m.trackIndex.HasValue == false) return; //We don't always know our track indexes
+			if (meter.trackIndex.HasValue == false) return; //We don't always know our track indexes
 
             
-            if (_transport.TransportStatus.IsRecording() && m.Armed)
+            if (_transport.TransportStatus.IsRecording() && meter.Armed)
             {
-                _takeList.TakeList.CurrentTake().TrackNames[m.trackIndex.Value] = name;
+                _takeList.TakeList.CurrentTake().TrackNames[meter.trackIndex.Value] = name;
             }
-			_takeList.TakeList.NextTake().TrackNames[m.trackIndex.Value] = name;   
+			_takeList.TakeList.NextTake().TrackNames[meter.trackIndex.Value] = name;   
 		}//EditChannelStripName
 
 		public void TriggerMeterViewModelLayoutChangedEvent(bool clearPeaks)
@@ -291,14 +290,14 @@ namespace WingmanX.ViewModels
 			else
 			{
                 //We should actually be tracking all productIDS here, but Ambisonics to CL-12 are limited to the NM products.
-                ushort ambisonicMask = (ushort)(0x1FE0 & (int)_settings.RecordFeaturesEnabled);
+                ushort ambisonicMask = (ushort)((int)ModeEnabledRecordOptions.AmbisonicModes & (int)_settings.RecordFeaturesEnabled);
 				if(_ambisonicMode != ambisonicMask)
 				{
 					_ambisonicMode = ambisonicMask;
 					changed = true;
 				}
 
-                var showBinaural = (0x2000 & (int)_settings.RecordFeaturesEnabled) != 0;
+                var showBinaural = ((int)ModeEnabledRecordOptions.AmbisonicMode_BinauralSupported & (int)_settings.RecordFeaturesEnabled) != 0;
                 if(showBinaural != this.ShowBinauralChannels)
                 {
                     ShowBinauralChannels = showBinaural;

@@ -151,7 +151,7 @@ namespace WingmanX.Models.CLink
             {
                 // identify only: show the message on the recorder, then let go of it
                 Send(new CLinkPacket(CLinkCommand.ShowMessage, IdentifyMessagePacket(DeviceIdentificationMessage)),
-                    p => BreakConnection?.Invoke(this, EventArgs.Empty), c => BreakConnection?.Invoke(this, EventArgs.Empty));
+                    p => BreakConnection?.Invoke(this, EventArgs.Empty), code => BreakConnection?.Invoke(this, EventArgs.Empty));
                 return;
             }
             GetDeviceInfo();

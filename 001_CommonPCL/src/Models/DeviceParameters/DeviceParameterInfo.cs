@@ -33,7 +33,7 @@ namespace WingmanX.Models.DeviceParameters
         public static bool operator ==(UrgentFlagsStruct lhs, UrgentFlagsStruct rhs) {
             return lhs.Equals(rhs);
         }
-        public static bool operator !=(UrgentFlagsStruct rhs, UrgentFlagsStruct lhs) {
+        public static bool operator !=(UrgentFlagsStruct lhs, UrgentFlagsStruct rhs) {
             return !lhs.Equals(rhs);
         }
     }
@@ -140,7 +140,7 @@ namespace WingmanX.Models.DeviceParameters
                 }
 
                 if (di.IsSoundReportSupported()) {
-                    productSupportedFlags.flags2 |= 0x80;
+                    productSupportedFlags.flags2 |= (byte)ParameterFlags2.SoundReportInfo;
                 }
                 SetInitFlags();
                 ServiceUrgentFlags();
@@ -173,68 +173,68 @@ namespace WingmanX.Models.DeviceParameters
 
         private byte GetSingleUpdateMask(byte updates) {
             if (updates == 0)
-                return (0);
+                return 0;
             byte mask = 1;
             while (mask != 0) {
                 if ((updates & mask) != 0) {
-                    return (mask);
+                    return mask;
                 }
                 mask = (byte)(mask << 1);
             }
-            return (0);
+            return 0;
         }
 
         private void ParameterFlags1Update(byte flags) {
-            if ((flags & 1) != 0) {
+            if ((flags & (int)ParameterFlags1.TransportMode) != 0) {
                 device.GetTransportStatus();
             }
-            if ((flags & (1 << 1)) != 0) {
+            if ((flags & (int)ParameterFlags1.ArmTracks) != 0) {
                 device.GetSetting(CLSetting.RecordTrackArms);
                 if (device.IsInMusicMode) {
                     device.GetSetting(CLSetting.PlaybackEnableBitmap);
                 }
             }
-            if ((flags & (1 << 6)) != 0) {
+            if ((flags & (int)ParameterFlags1.MeterBallistics) != 0) {
                 device.GetSetting(CLSetting.MeterBallistics);
             }
-            if ((flags & (1 << 7)) != 0) {
+            if ((flags & (int)ParameterFlags1.MeterPeakHold) != 0) {
                 device.GetSetting(CLSetting.PeakHold);
             }
             changes.pFlags.flags1 &= (byte)~flags;
             initFlags.flags1 &= (byte)~flags;
         }
         private void ParameterFlags2Update(byte flags) {
-            if ((flags & (1 << 3)) != 0) {
+            if ((flags & (int)ParameterFlags2.ChannelLinking) != 0) {
                 device.GetChannelLinking();
             }
-            if ((flags & (1 << 4)) != 0) {
+            if ((flags & (int)ParameterFlags2.SampleRate) != 0) {
                 device.GetSetting(CLSetting.SampleRate);
             }
-            if ((flags & (1 << 5)) != 0) {
+            if ((flags & (int)ParameterFlags2.BitDepth) != 0) {
                 device.GetSetting(CLSetting.BitDepth);
             }
-            if ((flags & (1 << 6)) != 0) {
+            if ((flags & (int)ParameterFlags2.InputEnable) != 0) {
                 device.GetSetting(CLSetting.InputEnableBitmap);
             }
-            if ((flags & (1 << 7)) != 0) {
+            if ((flags & (int)ParameterFlags2.SoundReportInfo) != 0) {
                 device.dynSettingsList.UpdateList();
             }
             changes.pFlags.flags2 &= (byte)~flags;
             initFlags.flags2 &= (byte)~flags;
         }
         private void ParameterFlags3Update(byte flags) {
-            if ((flags & (1 << 1)) != 0) {
+            if ((flags & (int)ParameterFlags3.TimecodeMode) != 0) {
                 device.GetSetting(CLSetting.TimecodeMode);
             }
-            if ((flags & (1 << 0)) != 0) {
+            if ((flags & (int)ParameterFlags3.TimecodeFrameRate) != 0) {
                 device.GetSetting(CLSetting.TimecodeFrameRate);
             }
-            if ((flags & (1 << 2)) != 0) {
+            if ((flags & (int)ParameterFlags3.AutoMix) != 0) {
                 device.GetSetting(CLSetting.AutoMixerMode);
                 device.GetSetting(CLSetting.AutoMixerEnables);
                 device.GetSetting(CLSetting.AutoMixerAttenuation);
             }
-            if ((flags & (1 << 6)) != 0) {
+            if ((flags & (int)ParameterFlags3.FeatureEnableMode) != 0) {
                 device.GetUnitMode();
             }
             changes.pFlags.flags3 &= (byte)~flags;

@@ -15,13 +15,13 @@ namespace WingmanX.Models.Meters
         ITakeListViewModel _takeList;
         Dictionary<int, Meter> TrackIndexToMeter = new Dictionary<int, Meter>();
 
-        public MeterPropertyCustodian(IMeterAggregate m, IConnectionViewModel c, IUserSettingsViewModel u,
-            ITakeListViewModel t)
+        public MeterPropertyCustodian(IMeterAggregate meters, IConnectionViewModel connection, IUserSettingsViewModel settings,
+            ITakeListViewModel takeList)
         {
-            _meters = m;
-            _connection = c;
-            _settings = u;
-            _takeList = t;
+            _meters = meters;
+            _connection = connection;
+            _settings = settings;
+            _takeList = takeList;
 
             _connection.ConnectionStatusChanged +=
                 ResetMeterParamOnConnection;
@@ -170,11 +170,11 @@ namespace WingmanX.Models.Meters
                 SetEnables(_meters.OutputMeters, _settings.outputMeterEnabled);
         }
 
-        public void SetEnables(Meter[] a, UInt16 bitfield)
+        public void SetEnables(Meter[] meters, UInt16 bitfield)
         {
-            for (int i = 0; i < 12; i++)
+            for (int i = 0; i < MeterConstants.MAX_NUM_METERS_PER_GROUP; i++)
             {
-                a[i].Enabled = (bitfield & (1 << i)) != 0;
+                meters[i].Enabled = (bitfield & (1 << i)) != 0;
             }
         }
 
@@ -191,7 +191,7 @@ namespace WingmanX.Models.Meters
 
         private void SetMixEnablesForInputChannels(UInt16 bitfield)
         {
-            for (int i = 0; i < 12; i++)
+            for (int i = 0; i < MeterConstants.MAX_NUM_METERS_PER_GROUP; i++)
             {
                 _meters.InputMeters[i].MixModeEnabled = (bitfield & (1 << i)) != 0;
             }

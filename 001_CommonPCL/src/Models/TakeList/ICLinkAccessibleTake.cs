@@ -8,8 +8,8 @@ namespace WingmanX.Models.TakeList
         int    PlaybackTrackBitmap  { set; } // called int in cpp
         void SetFilenameFromCLink(string fn);
         void SetSceneNameFromCLink(string sn);
-        void SetNotesFromCLink(string n);
-        void SetCircleTakeFromCLink(bool c);
+        void SetNotesFromCLink(string notes);
+        void SetCircleTakeFromCLink(bool circled);
         void SetTrackNameFromCLink(string name, int cLinkIndex);  // cLink index is the track index
     }
 }

@@ -22,17 +22,17 @@
           private uint         _takeHandle;
           public Tracks        TrackNames;
 
-          public Take(uint handle, ICLinkCommands c)
+          public Take(uint handle, ICLinkCommands packetSender)
           {
-              TrackNames   = new Tracks(MaxTracks, c);
-              packetSender = c;
+              TrackNames   = new Tracks(MaxTracks, packetSender);
+              this.packetSender = packetSender;
               TakeHandle   = handle;
           }
 
           public int MaxNumberTracks()
           {
               int nTracks = MaxTracks;
-              var appState = (AppState.Instance);
+              var appState = AppState.Instance;
 
               if (((appState != null) && (appState.UserSettingsViewModel != null)) && appState.UserSettingsViewModel.IsInMusicMode)
               {
@@ -143,11 +143,11 @@
               }
           }
 
-          public void SetNotesFromCLink(string n)
+          public void SetNotesFromCLink(string notes)
           {
-              if (n != null)
+              if (notes != null)
               {
-                  _notes = n;
+                  _notes = notes;
                   UpdateFlags |= TakeUpdateFlags.Notes;
               }
           }
@@ -206,9 +206,9 @@
 
 
           // Callback for new device placket, do not send back...
-          public void SetCircleTakeFromCLink(bool c)
+          public void SetCircleTakeFromCLink(bool circled)
           {
-              _circled = c;
+              _circled = circled;
               UpdateFlags |= TakeUpdateFlags.Circled;
           }
 

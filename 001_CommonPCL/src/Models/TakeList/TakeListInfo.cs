@@ -14,9 +14,9 @@
           private readonly ICLinkCommands packetSender;
           private readonly List<Take> Takes = new List<Take>(MaxTakes);
 
-          public TakeListInfo(ICLinkCommands c)
+          public TakeListInfo(ICLinkCommands packetSender)
           {
-              packetSender = c;
+              this.packetSender = packetSender;
               Init();
           }
 
@@ -26,12 +26,12 @@
 
           public Take NextTake()
           {
-              return Takes[0];
+              return Takes[NextTakeIndex];
           }
 
           public Take CurrentTake()
           {
-              return Takes[1];
+              return Takes[CurrentTakeIndex];
           }
 
           private void Init()
@@ -92,7 +92,7 @@
               Take newRecordTake = NextTake();
               Take newNextTake   = new Take(newRecordTake.TakeHandle + 1, packetSender) {IsNextTake = true};
 
-              Takes.Insert(0, newNextTake);
+              Takes.Insert(NextTakeIndex, newNextTake);
 
               newRecordTake.IsNextTake = false;
               newRecordTake.ClearUpdateFlags();

@@ -13,9 +13,9 @@ namespace WingmanX.Models.CLink.Commands.SetCommands
         private readonly string[] names;
         private readonly int[] trackIndexOfCLinkIndex;
 
-        public Tracks(int count, ICLinkCommands c)
+        public Tracks(int count, ICLinkCommands commands)
         {
-            packetSender = c;
+            packetSender = commands;
             names = new string[count];
             IsNameUpdated = new bool[count];
             trackIndexOfCLinkIndex = new int[count];
