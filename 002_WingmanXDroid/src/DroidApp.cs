@@ -63,22 +63,22 @@ namespace WingmanX.Droid
 		/// <summary>
 		/// Creates the app state on the first call; later calls hand the view models the new activity.
 		/// </summary>
-		public AppState GetAppState(MainActivity ma)
+		public AppState GetAppState(MainActivity activity)
 		{
 			if (AppState.Instance == null)
 			{
-				deviceListViewModel = new DeviceListViewModel(ma);
-				remotePasswordViewModel = new RemotePasswordViewModel(ma, deviceListViewModel);
+				deviceListViewModel = new DeviceListViewModel(activity);
+				remotePasswordViewModel = new RemotePasswordViewModel(activity, deviceListViewModel);
 
 				IAdapter adapter = new BluetoothLE.Droid.Adapter();
 
-				AppState.Create(ma, adapter, deviceListViewModel, ma, remotePasswordViewModel);
+				AppState.Create(activity, adapter, deviceListViewModel, activity, remotePasswordViewModel);
 				AppState.Instance.InitConnection();
 			}
 			else
 			{
-				deviceListViewModel.Activity = ma;
-				remotePasswordViewModel.Activity = ma;
+				deviceListViewModel.Activity = activity;
+				remotePasswordViewModel.Activity = activity;
 				deviceListViewModel.RedrawUIOnRotate();
 				remotePasswordViewModel.RedrawOnRotate();
 			}

@@ -11,19 +11,19 @@ namespace WingmanX.Droid
 	/// </summary>
 	public class LayoutListener : Java.Lang.Object, ViewTreeObserver.IOnGlobalLayoutListener
 	{
-		private Action todo;
-		private ViewTreeObserver t;
+		private Action layoutAction;
+		private ViewTreeObserver observer;
 
 		public LayoutListener (Action onLayout, ViewTreeObserver removeMeFrom)
 		{
-			todo = onLayout;
-			t = removeMeFrom;
+			layoutAction = onLayout;
+			observer = removeMeFrom;
 		}
 
 		public void OnGlobalLayout()
 		{
-			todo();
-			t.RemoveOnGlobalLayoutListener(this);
+			layoutAction();
+			observer.RemoveOnGlobalLayoutListener(this);
 		}
 	}
 

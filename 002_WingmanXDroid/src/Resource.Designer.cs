@@ -6,7 +6,7 @@ namespace WingmanX.Droid {
     public partial class Resource {
         
         public static void UpdateIdValues() {
-            global::BluetoothLE.Platform.Resource.String.library_name = 2131558434;
+            global::BluetoothLE.Droid.Resource.String.library_name = 2131558434;
             global::BottomNavigationBar.Resource.Animation.abc_fade_in = 2130771968;
             global::BottomNavigationBar.Resource.Animation.abc_fade_out = 2130771969;
             global::BottomNavigationBar.Resource.Animation.abc_grow_fade_in_from_bottom = 2130771970;

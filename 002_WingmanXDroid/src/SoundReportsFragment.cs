@@ -57,8 +57,8 @@ namespace WingmanX.Droid
 
         public SoundReportsFragment()
         {
-            urgentFlags.pFlags.flags1 = 1;
-            urgentFlags.pFlags.flags2 = 0x80;
+            urgentFlags.pFlags.flags1 = (byte)ParameterFlags1.TransportMode;
+            urgentFlags.pFlags.flags2 = (byte)ParameterFlags2.SoundReportInfo;
             urgentFlags.pFlags.flags3 = 0;
             urgentFlags.takeHandle = 0;
             urgentFlags.takeUpdateMode = 0;
@@ -128,7 +128,7 @@ namespace WingmanX.Droid
         public override void OnSaveInstanceState(Bundle outState)
         {
             base.OnSaveInstanceState(outState);
-            for (int i = 10; i < 33; i++)
+            for (int i = (int)CLSettingsListID.SoundReportInfoProject; i < (int)CLSettingsListID.NumberSettingsListID; i++)
             {
                 switch ((CLSettingsListID)i)
                 {
@@ -175,12 +175,12 @@ namespace WingmanX.Droid
                 // Filesystem data finding code from:
                 //  https://android-developers.googleblog.com/2012/09/share-files-with-nearby-devices.html
                 var email = new Intent(Intent.ActionSend);
-                email.PutExtra(Intent.ExtraEmail, new[] { ((EditText)etEmailTarget).Text.ToString() });
+                email.PutExtra(Intent.ExtraEmail, new[] { etEmailTarget.Text.ToString() });
                 email.PutExtra(Intent.ExtraSubject, "Wingman Sound Report");
 
                 String filename = "SoundReport.csv";
                 Stream outputStream = this.Context.OpenFileOutput(filename, FileCreationMode.Private);
-                outputStream.Write(this.soundReportsViewModel.SoundReportData, 0, (int)this.soundReportsViewModel.SoundReportData.Length);
+                outputStream.Write(this.soundReportsViewModel.SoundReportData, 0, this.soundReportsViewModel.SoundReportData.Length);
                 outputStream.Flush();
                 outputStream.Close();
 

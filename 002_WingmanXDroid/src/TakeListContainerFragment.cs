@@ -49,9 +49,9 @@ namespace WingmanX.Droid
 		public TakeListContainerFragment()
 		{
 			// fill in some default values for default urgentFlags
-			urgentFlags.pFlags.flags1 = 0x00000001;
+			urgentFlags.pFlags.flags1 = (byte)ParameterFlags1.TransportMode;
 			urgentFlags.pFlags.flags2 = 0x00000000;
-			urgentFlags.pFlags.flags3 = 0x00000040;
+			urgentFlags.pFlags.flags3 = (byte)ParameterFlags3.FeatureEnableMode;
 			urgentFlags.takeHandle = 0x00000000;
 			urgentFlags.takeUpdateMode = 4;
 			urgentFlags.currTakeChanges = 0;
@@ -99,7 +99,7 @@ namespace WingmanX.Droid
 
 		#region Lifecycle
 
-		private event EventHandler<UrgentFlagsStruct> updateUrgentFlags = (b, c) => { };
+		private event EventHandler<UrgentFlagsStruct> updateUrgentFlags = (sender, e) => { };
 	  
 		public override void OnDestroyView()
 		{

@@ -291,35 +291,35 @@ namespace WingmanX.Droid
 
             bool inMusicMode = UserSettingsViewModel.IsInMusicMode;
 
-            falseButton.Enabled = (inMusicMode || UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.FalseTakeEnabled));
+            falseButton.Enabled = inMusicMode || UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.FalseTakeEnabled);
 
-            bool notesEnabled = (!inMusicMode && UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.NotesVisible));
+            bool notesEnabled = !inMusicMode && UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.NotesVisible);
 
-            ViewStates showAllFields = inMusicMode ? ViewStates.Invisible : ViewStates.Gone;
+            ViewStates hiddenVisibility = inMusicMode ? ViewStates.Invisible : ViewStates.Gone;
             if (currentSceneField != null)
             {
                 // update display of labels
                 currentSceneLabel.Text = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.SceneTakeLabels) ? "SCENE" : "NAME";
                 currentTakeLabel.Text = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.SceneTakeLabels) ? "TAKE" : "NUMBER";
 
-                currentLabel.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
-                currentTakeLabel.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
-                currentTakeField.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
-                currentSceneLabel.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
-                currentSceneField.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
-                currentNotesField.Visibility = notesEnabled ? ViewStates.Visible : showAllFields;
-                currentNotesLabel.Visibility = notesEnabled ? ViewStates.Visible : showAllFields;
+                currentLabel.Visibility = inMusicMode ? hiddenVisibility : ViewStates.Visible;
+                currentTakeLabel.Visibility = inMusicMode ? hiddenVisibility : ViewStates.Visible;
+                currentTakeField.Visibility = inMusicMode ? hiddenVisibility : ViewStates.Visible;
+                currentSceneLabel.Visibility = inMusicMode ? hiddenVisibility : ViewStates.Visible;
+                currentSceneField.Visibility = inMusicMode ? hiddenVisibility : ViewStates.Visible;
+                currentNotesField.Visibility = notesEnabled ? ViewStates.Visible : hiddenVisibility;
+                currentNotesLabel.Visibility = notesEnabled ? ViewStates.Visible : hiddenVisibility;
 
                 nextSceneLabel.Text = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.SceneTakeLabels) ? "SCENE" : "NAME";
                 nextTakeLabel.Text = UserSettingsViewModel.MetadataFeaturesEnabled.HasFlag(ModeEnabledMetadataOptions.SceneTakeLabels) ? "TAKE" : "NUMBER";
 
-                nextLabel.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
-                nextTakeLabel.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
-                nextTakeField.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
-                nextSceneLabel.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
-                nextSceneField.Visibility = inMusicMode ? showAllFields : ViewStates.Visible;
-                nextNotesField.Visibility = notesEnabled ? ViewStates.Visible : showAllFields;
-                nextNotesLabel.Visibility = notesEnabled ? ViewStates.Visible : showAllFields;
+                nextLabel.Visibility = inMusicMode ? hiddenVisibility : ViewStates.Visible;
+                nextTakeLabel.Visibility = inMusicMode ? hiddenVisibility : ViewStates.Visible;
+                nextTakeField.Visibility = inMusicMode ? hiddenVisibility : ViewStates.Visible;
+                nextSceneLabel.Visibility = inMusicMode ? hiddenVisibility : ViewStates.Visible;
+                nextSceneField.Visibility = inMusicMode ? hiddenVisibility : ViewStates.Visible;
+                nextNotesField.Visibility = notesEnabled ? ViewStates.Visible : hiddenVisibility;
+                nextNotesLabel.Visibility = notesEnabled ? ViewStates.Visible : hiddenVisibility;
             }
             updateTransportModeImage();
             UpdateTimecodeText();

@@ -93,7 +93,7 @@ namespace BluetoothLE.Core.Events
     }
 }
 
-namespace BluetoothLE.Platform
+namespace BluetoothLE.Droid
 {
     public partial class Resource
     {

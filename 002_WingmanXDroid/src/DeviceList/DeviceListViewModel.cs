@@ -32,7 +32,7 @@ namespace WingmanX.Droid.DeviceList
         DeviceListAdapter Adapter;
         DeviceListDialog Dialog;
 
-        public event EventHandler DeviceListClosed = ((b, c) => { });
+        public event EventHandler DeviceListClosed = (sender, e) => { };
 
 		public DeviceListViewModel(MainActivity activity)
 		{
@@ -104,8 +104,8 @@ namespace WingmanX.Droid.DeviceList
 
             // Multiple choice dialog item.  Only member we care about is checkedItems which we use to see if 'suppress changes' is checked
             bool[] checkedItems = new bool[1]; // M = 1, do not change!
-            string[] checkItems01 = { "Don't ask again" };
-            builder.SetMultiChoiceItems(checkItems01, checkedItems, (sender, e) =>
+            string[] checkItemLabels = { "Don't ask again" };
+            builder.SetMultiChoiceItems(checkItemLabels, checkedItems, (sender, e) =>
             {
                 checkedItems[e.Which] = e.IsChecked;
             });

@@ -101,14 +101,14 @@ namespace WingmanX.Droid.Meters
 			}
 
 			CalculateBounds(bounds, stripSize, isVertical, false, false, isTablet, automixBubblesShowing);
-			Bitmap b = Bitmap.CreateBitmap(stripSize.Width(), stripSize.Height(), Bitmap.Config.Rgb565);
-			Canvas c = new Canvas(b);
-			c.DrawColor(Color.Transparent);
+			Bitmap bitmap = Bitmap.CreateBitmap(stripSize.Width(), stripSize.Height(), Bitmap.Config.Rgb565);
+			Canvas canvas = new Canvas(bitmap);
+			canvas.DrawColor(Color.Transparent);
 
-			DrawMeterFrame(c, bounds, paint);
-			DrawColoredBoxes(c, bounds, isVertical, paint);
+			DrawMeterFrame(canvas, bounds, paint);
+			DrawColoredBoxes(canvas, bounds, isVertical, paint);
 
-			return b;
+			return bitmap;
 		}
 
 		static void DrawMeterFrame(Canvas canvas, BoundsArgs bounds, Paint paint)

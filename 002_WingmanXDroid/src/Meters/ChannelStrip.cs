@@ -63,11 +63,11 @@ namespace WingmanX.Droid.Meters
 
         public TextView trackNameLabel;
 
-        private bool _tnv;
+        private bool _trackNameVisible;
 
         public bool trackNameVisible
         {
-            get => _tnv;
+            get => _trackNameVisible;
 
             set
             {
@@ -75,7 +75,7 @@ namespace WingmanX.Droid.Meters
                     RemoveView(trackNameLabel);
                 else if (value && trackNameLabel != null && trackNameLabel.Parent == null)
                     AddView(trackNameLabel);
-                _tnv = value;
+                _trackNameVisible = value;
             }
         }
 
@@ -149,7 +149,7 @@ namespace WingmanX.Droid.Meters
 
             armLabel.SetTextColor(Color.White);
 
-            armLabel.Click += (b, c) => { OnArmClick(); };
+            armLabel.Click += (sender, e) => { OnArmClick(); };
 
             armLabel.Elevation = 100;
 
@@ -272,7 +272,7 @@ namespace WingmanX.Droid.Meters
 
         public void DrawBoxes(Canvas canvas)
         {
-            bool peakDotEnabled = ((int)ballistic & 2) != 0;
+            bool peakDotEnabled = ((int)ballistic & (int)MeterBallistics.PeakOnly) != 0;
             bool peakOnly = ballistic == MeterBallistics.PeakOnly;
 
             if (peakOnly && unitlessPeakHoldTime == 0)
@@ -387,7 +387,7 @@ namespace WingmanX.Droid.Meters
             {
                 int finalPeakTicks = peakDotSegment - 1;
 
-                float val = (float)(finalPeakTicks + ChannelStripConstants.MIN_DB_SIX_SERIES);
+                float val = finalPeakTicks + ChannelStripConstants.MIN_DB_SIX_SERIES;
 
                 if (val > ChannelStripConstants.MIN_DB_SIX_SERIES)
                 {
@@ -669,14 +669,14 @@ namespace WingmanX.Droid.Meters
         {
             get
             {
-                bool isPlyOrPs = false;
+                bool isPlayingOrPaused = false;
 
                 if (Models.AppState.Instance.TransportViewModel != null)
                 {
-                    isPlyOrPs = Models.AppState.Instance.TransportViewModel.TransportStatus.IsPlaying() || Models.AppState.Instance.TransportViewModel.TransportStatus.IsPaused();
+                    isPlayingOrPaused = Models.AppState.Instance.TransportViewModel.TransportStatus.IsPlaying() || Models.AppState.Instance.TransportViewModel.TransportStatus.IsPaused();
                 }
 
-                return isPlyOrPs;
+                return isPlayingOrPaused;
             }
         }
 
@@ -684,14 +684,14 @@ namespace WingmanX.Droid.Meters
         {
             get
             {
-                bool isRcd = false;
+                bool isRecording = false;
 
                 if (Models.AppState.Instance.TransportViewModel != null)
                 {
-                    isRcd = Models.AppState.Instance.TransportViewModel.TransportStatus.IsRecording();
+                    isRecording = Models.AppState.Instance.TransportViewModel.TransportStatus.IsRecording();
                 }
 
-                return isRcd;
+                return isRecording;
             }
         }
 
@@ -800,7 +800,7 @@ namespace WingmanX.Droid.Meters
 
         public static int MIN_DB_MIX_PRE = -50;
 
-        public static int NUM_TICKS = (MAX_DB_SIX_SERIES - MIN_DB_SIX_SERIES + 1);
+        public static int NUM_TICKS = MAX_DB_SIX_SERIES - MIN_DB_SIX_SERIES + 1;
 
         public static int METER_DISPLAY_TIME = 100; // ms
 

@@ -158,7 +158,7 @@ namespace WingmanX.Droid.Meters
                 ChannelStrip strip = HorizontalStrips[i];
                 Meter meter = metersViewModel.HorizontalMeters[i];
 
-                strip.isValid = (meter != null);
+                strip.isValid = meter != null;
 
                 if (strip.isValid)
                 {
@@ -175,7 +175,7 @@ namespace WingmanX.Droid.Meters
                 ChannelStrip strip = VerticalStrips[i];
                 Meter meter = metersViewModel.VerticalMeters[i];
 
-                strip.isValid = (meter != null);
+                strip.isValid = meter != null;
 
                 if (strip.isValid)
                 {
@@ -201,7 +201,7 @@ namespace WingmanX.Droid.Meters
                 ChannelStrip strip = HorizontalStrips[i];
                 Meter meter = metersViewModel.HorizontalMeters[i];
 
-                strip.isValid = (meter != null);
+                strip.isValid = meter != null;
 
                 if (strip.isValid)
                 {
@@ -218,7 +218,7 @@ namespace WingmanX.Droid.Meters
                 ChannelStrip strip = VerticalStrips[i];
                 Meter meter = metersViewModel.VerticalMeters[i];
 
-                strip.isValid = (meter != null);
+                strip.isValid = meter != null;
 
                 if (strip.isValid)
                 {
@@ -234,22 +234,22 @@ namespace WingmanX.Droid.Meters
         }
         #endregion
 
-		void UpdateStripLayoutProperties(ChannelStrip c, Meter m, bool clearPeaks)
+		void UpdateStripLayoutProperties(ChannelStrip strip, Meter meter, bool clearPeaks)
         {
-            c.Meter = m;
+            strip.Meter = meter;
 
             if (clearPeaks)
-                c.ClearPeaks();
+                strip.ClearPeaks();
 
-            c.userAllowedToNameTrack = (WingmanX.Droid.Utilities.DisplayUtils.Tablet() || (horizontalOnlyConfiguration));
-            c.trackNameVisible = (WingmanX.Droid.Utilities.DisplayUtils.Tablet() || (horizontalOnlyConfiguration));
-            c.userAllowedToArm = (WingmanX.Droid.Utilities.DisplayUtils.Tablet() || (horizontalOnlyConfiguration));
-            c.mixMode = verticalMetersHaveMixBubbles ? userSettingsViewModel.autoMixerMode : AutoMixerMode.Off;
+            strip.userAllowedToNameTrack = WingmanX.Droid.Utilities.DisplayUtils.Tablet() || horizontalOnlyConfiguration;
+            strip.trackNameVisible = WingmanX.Droid.Utilities.DisplayUtils.Tablet() || horizontalOnlyConfiguration;
+            strip.userAllowedToArm = WingmanX.Droid.Utilities.DisplayUtils.Tablet() || horizontalOnlyConfiguration;
+            strip.mixMode = verticalMetersHaveMixBubbles ? userSettingsViewModel.autoMixerMode : AutoMixerMode.Off;
         }
 
-        void UpdateStripDisplayProperties(ChannelStrip c, Meter m)
+        void UpdateStripDisplayProperties(ChannelStrip strip, Meter meter)
         {
-            c.ballistic = userSettingsViewModel.meterBallistics;
+            strip.ballistic = userSettingsViewModel.meterBallistics;
 
             int ms = 0;
 
@@ -266,31 +266,31 @@ namespace WingmanX.Droid.Meters
                     break;
             }
 
-            c.unitlessPeakHoldTime = ms;
+            strip.unitlessPeakHoldTime = ms;
 
             var isTabletOrHorizontalOnlyConfiguration = WingmanX.Droid.Utilities.DisplayUtils.Tablet() || horizontalOnlyConfiguration;
 
-            c.userAllowedToNameTrack = (isTabletOrHorizontalOnlyConfiguration &&
+            strip.userAllowedToNameTrack = isTabletOrHorizontalOnlyConfiguration &&
                                  !IsEditingTrackName &&
-                                 userSettingsViewModel.ChannelFeaturesEnabled.HasFlag(ModeEnabledChannelOptions.TrackNamesEditable));
+                                 userSettingsViewModel.ChannelFeaturesEnabled.HasFlag(ModeEnabledChannelOptions.TrackNamesEditable);
 
-            if (m.ShortLabel == "L" || m.ShortLabel == "R")
+            if (meter.ShortLabel == "L" || meter.ShortLabel == "R")
             {
-                c.userAllowedToArm = (isTabletOrHorizontalOnlyConfiguration &&
+                strip.userAllowedToArm = isTabletOrHorizontalOnlyConfiguration &&
                                          !IsRecording &&
-                                         userSettingsViewModel.RecordFeaturesEnabled.HasFlag(ModeEnabledRecordOptions.LRDisarmableUnlinkable));
+                                         userSettingsViewModel.RecordFeaturesEnabled.HasFlag(ModeEnabledRecordOptions.LRDisarmableUnlinkable);
 
                 if (userSettingsViewModel.IsInMusicMode)
                 {
-                    c.userAllowedToNameTrack = false;
+                    strip.userAllowedToNameTrack = false;
                 }
 
             }
             else
             {
-                c.userAllowedToArm = (isTabletOrHorizontalOnlyConfiguration &&
+                strip.userAllowedToArm = isTabletOrHorizontalOnlyConfiguration &&
                                          !IsRecording &&
-                                         userSettingsViewModel.RecordFeaturesEnabled.HasFlag(ModeEnabledRecordOptions.ISOsArmable));
+                                         userSettingsViewModel.RecordFeaturesEnabled.HasFlag(ModeEnabledRecordOptions.ISOsArmable);
             }
         }
 
@@ -421,9 +421,9 @@ namespace WingmanX.Droid.Meters
                                       MeasureSpec.MakeMeasureSpec(stripHeight, MeasureSpecMode.Exactly));
 
                         strip.Layout(stripArea.Left,
-                                     stripArea.Top + (i) * stripHeight,
+                                     stripArea.Top + i * stripHeight,
                                      stripArea.Right,
-                                     stripArea.Top + (i) * stripHeight + stripHeight);
+                                     stripArea.Top + i * stripHeight + stripHeight);
 
                         strip.backgroundBitmap = HorizontalChannelStripBackgroundBitmap;
                     }
@@ -474,7 +474,7 @@ namespace WingmanX.Droid.Meters
             int stripHeight = numVerticalStrips == 0 ? MetersBlockConstants.HorzMeterMaxHeight : Math.Min(stripWidth, MetersBlockConstants.HorzMeterMaxHeight);
 
             // leftover space at the bottom to be consumed by db labels and the bottom of leftover vertical meters
-            int wallsHeight = (stripArea.Height() - (numHorizontalStrips * stripHeight));
+            int wallsHeight = stripArea.Height() - (numHorizontalStrips * stripHeight);
 
             // horizontal side db labels
             int horizontalSidesDbLabelWidth = meterArea.Width();
@@ -764,12 +764,12 @@ namespace WingmanX.Droid.Meters
 
             foreach (ChannelStrip strip in VerticalStrips)
             {
-                strip.userAllowedToNameTrack = (isInEditing == true) ? false : true;
+                strip.userAllowedToNameTrack = !isInEditing;
             }
 
             foreach (ChannelStrip strip in HorizontalStrips)
             {
-                strip.userAllowedToNameTrack = (isInEditing == true) ? false : true;
+                strip.userAllowedToNameTrack = !isInEditing;
             }
         }
 

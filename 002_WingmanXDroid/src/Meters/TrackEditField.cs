@@ -19,9 +19,9 @@ namespace WingmanX.Droid.Meters
 
 	public class TrackEditedArgs {
 
-		public TrackEditedArgs(string nn, IMeter m, bool userAllowedToArm) {
-			NewName = nn;
-			Meter = m;
+		public TrackEditedArgs(string newName, IMeter meter, bool userAllowedToArm) {
+			NewName = newName;
+			Meter = meter;
 			UserAllowedToArm = userAllowedToArm;
 		}
 
@@ -134,7 +134,7 @@ namespace WingmanX.Droid.Meters
 				         MeasureSpec.MakeMeasureSpec(bounds.EnableBounds.Height(), MeasureSpecMode.Exactly));
 			armLabel.SetText(Meter.ShortLabel, TextView.BufferType.Normal);
 			armLabel.Layout(bounds.EnableBounds.Left, bounds.EnableBounds.Top, bounds.EnableBounds.Right, bounds.EnableBounds.Bottom);
-			armLabel.SetTextSize(ComplexUnitType.Px, (float)(0.50f * Math.Min(armLabel.Width, armLabel.Height)));
+			armLabel.SetTextSize(ComplexUnitType.Px, 0.50f * Math.Min(armLabel.Width, armLabel.Height));
 
 			renameField.Measure(MeasureSpec.MakeMeasureSpec(bounds.MeterBounds.Width(), MeasureSpecMode.Exactly),
 				        MeasureSpec.MakeMeasureSpec(bounds.MeterBounds.Height(), MeasureSpecMode.Exactly));
@@ -191,8 +191,8 @@ namespace WingmanX.Droid.Meters
 	{
 
 		TrackEditField TrackEditField;
-		public ChannelStripNameTextSaver(TrackEditField f) {
-			this.TrackEditField = f;
+		public ChannelStripNameTextSaver(TrackEditField trackEditField) {
+			this.TrackEditField = trackEditField;
 		}
 
 		public void CancelAction() {

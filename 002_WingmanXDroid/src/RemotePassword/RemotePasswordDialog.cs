@@ -20,7 +20,7 @@ namespace WingmanX.Droid.RemotePassword
         public readonly EditText PasswordField;
         public readonly TextView Prompt;
 
-        public RemotePasswordDialog(Activity activity, RemotePasswordViewModel viewModel, IDeviceListViewModel dl)
+        public RemotePasswordDialog(Activity activity, RemotePasswordViewModel viewModel, IDeviceListViewModel deviceList)
             : base(activity, Resource.Style.Theme_EasyConnect_FullScreenDialog)
         {
             this.SetTitle("Password Required");
@@ -41,7 +41,7 @@ namespace WingmanX.Droid.RemotePassword
             PasswordField = view.FindViewById<EditText>(Resource.Id.remote_password_password_et);
             Prompt = view.FindViewById<TextView>(Resource.Id.remote_password_prompt_tv);
 
-            DeviceList = dl;
+            DeviceList = deviceList;
             ViewModel = viewModel;
 
             SetView(view);

@@ -36,19 +36,19 @@ namespace WingmanX.Droid.RemotePassword
         readonly IDeviceListViewModel DeviceList;
         RemotePasswordDialog Dialog;
 
-        public RemotePasswordViewModel(MainActivity ma, IDeviceListViewModel dl)
+        public RemotePasswordViewModel(MainActivity activity, IDeviceListViewModel deviceList)
         {
-            Activity = ma;
+            Activity = activity;
 
-            this.DeviceList = dl;
+            this.DeviceList = deviceList;
 
             LoadStorage();
             LoadRememberSwitchState();
         }
 
-        public void ShowRemotePasswordUI(DeviceInfo d, Action<byte[]> onOk)
+        public void ShowRemotePasswordUI(DeviceInfo device, Action<byte[]> onOk)
         {
-            device = d;
+            this.device = device;
             onPasswordEntered = onOk;
 
             if (Dialog != null && Dialog.RememberSwitch != null)
@@ -161,7 +161,7 @@ namespace WingmanX.Droid.RemotePassword
 
         void LoadStorage()
         {
-            storage = Activity.GetSharedPreferences(PW_FILE, 0);
+            storage = Activity.GetSharedPreferences(PW_FILE, FileCreationMode.Private);
         }
 
         byte[] HashPassword(string password)

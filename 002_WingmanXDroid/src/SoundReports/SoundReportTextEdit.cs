@@ -104,7 +104,7 @@ namespace WingmanX.Droid.SoundReports
             }
             else
             {
-                ((InputMethodManager)Context.GetSystemService(Context.InputMethodService)).HideSoftInputFromWindow(WindowToken, 0);
+                ((InputMethodManager)Context.GetSystemService(Context.InputMethodService)).HideSoftInputFromWindow(WindowToken, HideSoftInputFlags.None);
                 Text = RestoreValue;
             }
         }

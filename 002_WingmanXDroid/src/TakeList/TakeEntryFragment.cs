@@ -100,29 +100,29 @@ namespace WingmanX.Droid.TakeList
             takeTable.AddView(filenameRow, paramsExample);
 
             //Scene number
-            TakeRow sceneRow = new TakeRow(Context, "Scene:", -1, sceneEdited, new IInputFilter[] {
+            TakeRow row = new TakeRow(Context, "Scene:", -1, sceneEdited, new IInputFilter[] {
                 new InputFilterLengthFilter(TakeListHelper.TakeSceneCharLimit),
                 new SceneNameFilter()
             });
-            sceneRow.Tag = "takeScene";
-            takeTable.AddView(sceneRow, paramsExample);
+            row.Tag = "takeScene";
+            takeTable.AddView(row, paramsExample);
 
             //Take number
-            sceneRow = new TakeRow(Context, "Take:", -1, numberEdited, new IInputFilter[] {
+            row = new TakeRow(Context, "Take:", -1, numberEdited, new IInputFilter[] {
                 new InputFilterLengthFilter(5),
                 new TakeNumberFilter()
             });
-            sceneRow.Tag = "takeNumber";
-            takeTable.AddView(sceneRow, paramsExample);
+            row.Tag = "takeNumber";
+            takeTable.AddView(row, paramsExample);
 
             //Take note
-            sceneRow = new TakeRow(Context, "Notes:", -1, notesEdited, new IInputFilter[] {
+            row = new TakeRow(Context, "Notes:", -1, notesEdited, new IInputFilter[] {
                 new InputFilterLengthFilter(200),
                 new TakeNotesFilter()
             });
-            sceneRow.Tag = "takeNotes";
+            row.Tag = "takeNotes";
 
-            takeTable.AddView(sceneRow, paramsExample);
+            takeTable.AddView(row, paramsExample);
 
             //Circle take
             TakeCircleSwitch circleRow = new TakeCircleSwitch(Context, "Circled:", circledEdited);
@@ -142,13 +142,13 @@ namespace WingmanX.Droid.TakeList
 
             TakeListViewModel.TakeList.NextTake().MaxNumberTracks();
 
-            for (int t = 0; t < 16; t++)
+            for (int t = 0; t < Take.MaxTracks; t++)
             {
-                sceneRow = new TakeRow(Context, TakeListHelper.TrackNames[t], t, trackEdited, new IInputFilter[]{
+                row = new TakeRow(Context, TakeListHelper.TrackNames[t], t, trackEdited, new IInputFilter[]{
                     new InputFilterLengthFilter(12),
                     new TrackNameFilter()
                 });
-                takeTable.AddView(sceneRow, paramsExample);
+                takeTable.AddView(row, paramsExample);
             }
 
             updateTakeTable(currentlySelectedTakeHandle);
@@ -215,10 +215,10 @@ namespace WingmanX.Droid.TakeList
         }
 
         /**************** Private Stuff ***********************/
-        void UpdateTakeInfo(TakeParameterChangeArgs args, UInt32 cst)
+        void UpdateTakeInfo(TakeParameterChangeArgs args, UInt32 handle)
         {
             connectViewModels();
-            currentlySelectedTakeHandle = cst;
+            currentlySelectedTakeHandle = handle;
             if (takeTable == null)
             {
                 return;
@@ -280,7 +280,7 @@ namespace WingmanX.Droid.TakeList
 
                 case CLTakeParameter.TrackName:
                     {
-                        int index = take.TrackNames.GetTrackIndexFromCLinkIndex((int)args.trackNameCLinkIndex);
+                        int index = take.TrackNames.GetTrackIndexFromCLinkIndex(args.trackNameCLinkIndex);
                         UnfocusableEditText edit = (UnfocusableEditText)takeTable.FindViewWithTag(TakeListHelper.TrackNames[index]);
                         if (edit != null)
                         {
@@ -351,7 +351,7 @@ namespace WingmanX.Droid.TakeList
                 recordTrackBitmap = take.PlaybackTrackBitmap;
             }
 
-            for (int t = 0; t < 16; t++)
+            for (int t = 0; t < Take.MaxTracks; t++)
             {
                 TakeRow row = (TakeRow)takeTable.FindViewWithTag(TakeListHelper.TrackNames[t] + "row");
                 if (row == null)
@@ -378,7 +378,7 @@ namespace WingmanX.Droid.TakeList
                 return;
             }
 
-            for (int t = 0; t < 16; t++)
+            for (int t = 0; t < Take.MaxTracks; t++)
             {
                 UnfocusableEditText edit = (UnfocusableEditText)takeTable.FindViewWithTag(TakeListHelper.TrackNames[t]);
 
@@ -471,14 +471,14 @@ namespace WingmanX.Droid.TakeList
                     connected = connected && !currentTake.IsMP3;
                     ((TakeRow)takeSceneEditText.Parent).DisableAndGrayOut(!connected);
                     ((TakeRow)takeTakeEditText.Parent).DisableAndGrayOut(!connected);
-                    tempCirc.Visibility = (connected && !isMixPre && !take.IsNextTake ? ViewStates.Visible : ViewStates.Gone);
+                    tempCirc.Visibility = connected && !isMixPre && !take.IsNextTake ? ViewStates.Visible : ViewStates.Gone;
                     tempCirc.EnableSwitch(connected && !recording);
                 }
                 else if (take != null)
                 {
                     ((TakeRow)takeSceneEditText.Parent).DisableAndGrayOut(false);
                     ((TakeRow)takeTakeEditText.Parent).DisableAndGrayOut(false);
-                    tempCirc.Visibility = (connected && !isMixPre && !take.IsNextTake ? ViewStates.Visible : ViewStates.Gone);
+                    tempCirc.Visibility = connected && !isMixPre && !take.IsNextTake ? ViewStates.Visible : ViewStates.Gone;
                     tempCirc.EnableSwitch(connected && !recording);
                 }
 

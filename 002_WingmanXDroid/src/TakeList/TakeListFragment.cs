@@ -114,10 +114,10 @@ namespace WingmanX.Droid.TakeList
         {
 
 
-            foreach (uint row in takeListRowTags)
+            foreach (uint rowHandle in takeListRowTags)
             {
-                TakeListRow tRow = (TakeListRow)takeListTable.FindViewWithTag(new Java.Lang.Integer((int)row));
-                if (row != handle)
+                TakeListRow tRow = (TakeListRow)takeListTable.FindViewWithTag(new Java.Lang.Integer((int)rowHandle));
+                if (rowHandle != handle)
                 {
                     tRow.IsSelected = false;
                 }

@@ -122,8 +122,8 @@ namespace WingmanX.Droid.Utilities
 
             if (currentTake != null)
             {
-                if      (sender == (object)currentSceneField) { currentTake.Scene = currentSceneField.Text; }
-                else if (sender == (object)currentTakeField)
+                if      (sender == currentSceneField) { currentTake.Scene = currentSceneField.Text; }
+                else if (sender == currentTakeField)
                 {
                     if (TakeNumberFilter.TakeNumberInRange(currentTakeField.Text, ParentActivity))
                     {
@@ -134,12 +134,12 @@ namespace WingmanX.Droid.Utilities
                         currentTakeField.Text = currentTake.TakeNumber;
                     }
                 }
-                else if (sender == (object)currentNotesField) { currentTake.Notes = currentNotesField.Text; }
+                else if (sender == currentNotesField) { currentTake.Notes = currentNotesField.Text; }
             }
             if (nextTake != null)
             {
-                if      (sender == (object)nextSceneField) { nextTake.Scene = nextSceneField.Text; }
-                else if (sender == (object)nextTakeField)
+                if      (sender == nextSceneField) { nextTake.Scene = nextSceneField.Text; }
+                else if (sender == nextTakeField)
                 {
                     if (TakeNumberFilter.TakeNumberInRange(nextTakeField.Text, ParentActivity))
                     {
@@ -150,7 +150,7 @@ namespace WingmanX.Droid.Utilities
                         nextTakeField.Text = nextTake.TakeNumber;
                     }
                 }
-                else if (sender == (object)nextNotesField) { nextTake.Notes = nextNotesField.Text; }
+                else if (sender == nextNotesField) { nextTake.Notes = nextNotesField.Text; }
             }            
 
             CancelEditing(true);
